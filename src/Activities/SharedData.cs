@@ -1,0 +1,1230 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using Android.AccessibilityServices;
+using Android.Content;
+using Android.Net;
+using System.IO;
+using System.Net;
+using System.Runtime.Serialization.Formatters.Binary;
+using Xamarin.Forms;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+
+namespace SELTAVO
+{
+    public class SharedData
+    {
+
+        public SharedData()
+        {
+            
+        }
+
+        public static void initTables()
+        {
+            Lines.Reset();
+            Models.Reset();
+            Years.Reset();
+            Lines.Columns.Add("Line");
+            Models.Columns.Add("Model");
+            Years.Columns.Add("Year");
+        }
+
+        public static DataTable Lines = new DataTable();
+        public static DataTable Models = new DataTable();
+        public static DataTable Years = new DataTable();
+
+        public static DataTable SpaData = new DataTable();
+
+        public static bool ServiceHealth()
+        {
+            bool Result = false;
+            try
+            {
+                string WebPath = string.Format("http://mobi.example:7077/Mobi/Health/{0}/{1}", SharedGlobals.MakeSIG(),SharedGlobals.ProductName);
+                var JsonRequest = WebRequest.Create(WebPath);
+                JsonRequest.ContentType = "application/json";
+                JsonRequest.Method = "GET";
+                JsonRequest.Timeout = 10000;
+
+                using (HttpWebResponse response = JsonRequest.GetResponse() as HttpWebResponse)
+                {
+                    if (response.StatusCode == HttpStatusCode.OK)
+                    {
+                        Result = true;
+                    }
+                    else
+                    {
+                        Result = false;
+                    }
+                }
+            }
+            catch
+            {
+                Result = false;
+            }
+
+            return Result;
+        }
+
+        public static DataTable GetLines()
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/line/{0}/{1}/{2}/{3}", SharedGlobals.Site.ToString(), SharedGlobals.Region.ToString(), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            using (HttpWebResponse response = JsonRequest.GetResponse() as HttpWebResponse)
+            {
+                if (response.StatusCode != HttpStatusCode.OK)
+                    System.Console.Out.WriteLine("Error fetching data. Server returned status code: {0}", response.StatusCode);
+
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string TDk = CleanJsonString(content);
+                    if (TDk.Length > 10)
+                    {
+                        DT = MakeDTfromREsponse(TDk);
+                    }
+                }
+                return DT;
+            }
+        }
+
+        public static async Task<DataTable> AS_GetLines()
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/line/{0}/{1}/{2}/{3}", SharedGlobals.Site.ToString(), SharedGlobals.Region.ToString(), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+            using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+            {
+                var content = reader.ReadToEnd();
+                if (string.IsNullOrWhiteSpace(content))
+                {
+                    System.Console.Out.WriteLine("Response contained empty body...");
+                }
+                string TDk = CleanJsonString(content);
+                if (TDk.Length > 10)
+                {
+                    DT = MakeDTfromREsponse(TDk);
+                }
+            }
+
+            return DT;
+        }
+
+        public static Dictionary<string,string> GetTopLevelDetailSelection(string Model, string Year)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/TopMenu/{0}/{1}/{2}/{3}/{4}", MakeInterNetString(Model), Year, SharedGlobals.Region.ToString(), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+
+            Dictionary<string, string> Result = new Dictionary<string,string>();
+            using (HttpWebResponse response = JsonRequest.GetResponse() as HttpWebResponse)
+            {
+                if (response.StatusCode != HttpStatusCode.OK)
+                    System.Console.Out.WriteLine("Error fetching data. Server returned status code: {0}", response.StatusCode);
+
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    else
+                    {
+                        System.Console.Out.WriteLine("Response Body: \r\n {0}", content);
+                    }
+
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
+                    Result = (Dictionary<string,string>)new BinaryFormatter().Deserialize(ms);
+                }
+
+                return Result;
+            }
+        }
+
+        public static async Task<Dictionary<string, string>> AS_GetTopLevelDetailSelection(string Model, string Year)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/TopMenu/{0}/{1}/{2}/{3}/{4}", MakeInterNetString(Model), Year, SharedGlobals.Region.ToString(), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+
+            Dictionary<string, string> Result = new Dictionary<string, string>();
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+
+            using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+            {
+                var content = reader.ReadToEnd();
+                if (string.IsNullOrWhiteSpace(content))
+                {
+                    System.Console.Out.WriteLine("Response contained empty body...");
+                }
+                else
+                {
+                    System.Console.Out.WriteLine("Response Body: \r\n {0}", content);
+                }
+
+                content = content.Replace("\"", "");
+                content = content.Replace("\\", "");
+
+                MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
+                return (Dictionary<string, string>)new BinaryFormatter().Deserialize(ms);
+            }
+
+        }
+
+        public static Dictionary<string, string> GetNextLevelDetailSelection(string Model, string Year, string ParentNodeID)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/TopMenu/{0}/{1}/{2}/{3}/{4}/{5}", MakeInterNetString(Model), Year, SharedGlobals.Region.ToString(), ParentNodeID, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+
+            Dictionary<string, string> Result = new Dictionary<string,string>();
+            using (HttpWebResponse response = JsonRequest.GetResponse() as HttpWebResponse)
+            {
+                if (response.StatusCode != HttpStatusCode.OK)
+                    System.Console.Out.WriteLine("Error fetching data. Server returned status code: {0}", response.StatusCode);
+
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    else
+                    {
+                        System.Console.Out.WriteLine("Response Body: \r\n {0}", content);
+                    }
+
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
+                    Result = (Dictionary<string,string>)new BinaryFormatter().Deserialize(ms);
+                }
+
+                return Result;
+            }
+        }
+
+        public static async Task<Dictionary<string, string>> AS_GetNextLevelDetailSelection(string Model, string Year, string ParentNodeID)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/TopMenu/{0}/{1}/{2}/{3}/{4}/{5}", MakeInterNetString(Model), Year, SharedGlobals.Region.ToString(), ParentNodeID, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+
+            Dictionary<string, string> Result = new Dictionary<string, string>();
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+                using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    else
+                    {
+                        System.Console.Out.WriteLine("Response Body: \r\n {0}", content);
+                    }
+
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
+                    return (Dictionary<string, string>)new BinaryFormatter().Deserialize(ms);
+                }
+        }
+
+        public static DataTable GetModels(string Line)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/Model/{0}/{1}/{2}/{3}/{4}", Line, SharedGlobals.Region.ToString(), SharedGlobals.Site.ToString(), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            using (HttpWebResponse response = JsonRequest.GetResponse() as HttpWebResponse)
+            {
+                if (response.StatusCode != HttpStatusCode.OK)
+                    System.Console.Out.WriteLine("Error fetching data. Server returned status code: {0}", response.StatusCode);
+
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string TDk = CleanJsonString(content);
+                    if (TDk.Length > 10)
+                    {
+                        DT = MakeDTfromREsponse(TDk);
+                    }
+                }
+                return DT;
+            }
+        }
+
+        public static DataTable GetHomeMessage(int Site)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/HomeScreen/{0}/{1}/{2}", SharedGlobals.Site.ToString(), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            using (StreamReader reader = new StreamReader(JsonRequest.GetResponse().GetResponseStream()))
+            {
+                var content = reader.ReadToEnd();
+                if(string.IsNullOrWhiteSpace(content))
+                {
+                    System.Console.Out.WriteLine("Response contained empty body...");
+                }
+                string Temp1 = content.Replace("\"", "");
+                string Temp2 = Temp1.Replace("\\", "");
+
+                MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                return (DataTable)new BinaryFormatter().Deserialize(ms);
+            }
+        }
+
+        public static async Task<DataTable> AS_GetModels(string Line)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/Model/{0}/{1}/{2}/{3}/{4}", Line, SharedGlobals.Region.ToString(), SharedGlobals.Site.ToString(), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+            
+            using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string TDk = CleanJsonString(content);
+                    if (TDk.Length > 10)
+                    {
+                        DT = MakeDTfromREsponse(TDk);
+                    }
+                }
+                return DT;
+        }
+
+        public static DataTable GetExpDiagram(string ImageID)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/ExpDiagram/{0}/{1}/{2}", ImageID, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            using (HttpWebResponse response = JsonRequest.GetResponse() as HttpWebResponse)
+            {
+                if (response.StatusCode != HttpStatusCode.OK)
+                    System.Console.Out.WriteLine("Error fetching data. Server returned status code: {0}", response.StatusCode);
+
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                }
+                return DT;
+            }
+        }
+
+        public static async Task<DataTable> AS_GetExpDiagram(string ImageID)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/ExpDiagram/{0}/{1}/{2}", ImageID, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+
+            using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    return (DataTable)new BinaryFormatter().Deserialize(ms);
+                }
+            
+        }
+
+        public static DataTable GetItemDetail(string IteMNum)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/ItemDetail/{0}/{1}/{2}", IteMNum, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            using (HttpWebResponse response = JsonRequest.GetResponse() as HttpWebResponse)
+            {
+                if (response.StatusCode != HttpStatusCode.OK)
+                    System.Console.Out.WriteLine("Error fetching data. Server returned status code: {0}", response.StatusCode);
+
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                }
+                return DT;
+            }
+        }
+
+        public static async Task<DataTable> AS_GetItemDetail(string IteMNum)
+        {
+
+            string WebPath = string.Format("http://mobi.example:7077/mobi/ItemDetail/{0}/{1}/{2}", IteMNum, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+
+            using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                }
+                return DT;
+        }
+
+        public static DataTable GetUserDetail(string Logon)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/Userdata/{0}/{1}/{2}", Logon, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            using (HttpWebResponse response = JsonRequest.GetResponse() as HttpWebResponse)
+            {
+                if (response.StatusCode != HttpStatusCode.OK)
+                    System.Console.Out.WriteLine("Error fetching data. Server returned status code: {0}", response.StatusCode);
+
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                }
+                return DT;
+            }
+        }
+
+        public static async Task<DataTable> AS_GetUserDetail(string Logon)
+        {
+
+            string WebPath = string.Format("http://mobi.example:7077/mobi/Userdata/{0}/{1}/{2}", Logon, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+                using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    return (DataTable)new BinaryFormatter().Deserialize(ms);
+                }
+        }
+
+        public static async Task<Dictionary<string, int>> AS_GetRequestTypes()
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/GetRequestTypes/{0}/{1}", SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+
+            Dictionary<string, int> Result = new Dictionary<string, int>();
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+            using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    Result = (Dictionary<string, int>)new BinaryFormatter().Deserialize(ms);
+                }
+
+                return Result;
+        }
+
+        public static async Task<int> AS_UpdateAccessLog(string UserID, string LastAccess, string Device, string OS, string DeviceName)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/UserAccess/{0}/{1}/{2}/{3}/{4}/{5}/{6}", UserID, LastAccess, Device, OS, DeviceName, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+            
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+
+            int Result = 99;
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+               
+                using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+                }
+
+                return Result;
+            
+        }
+
+        public static async Task<int> AS_UpdateAccessLog2(string UserID, string LastAccess, string Device, string OS, string DeviceName)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/UserAccess2/{0}/{1}/{2}/{3}/{4}/{5}/{6}", UserID, LastAccess, Device, OS, DeviceName, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+
+            int Result = 99;
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+
+            using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+                }
+
+                return Result;
+
+        }
+
+        public static async Task<int> AS_InsertHelpRequest(string UserID, string RequestTypeID, string RequestDetails, string StatusID)
+        {
+            string newRequestDetails = MakeInterNetString(RequestDetails);
+            string WebPath = string.Format("http://mobi.example:7077/mobi/InsertHelpRequest/{0}/{1}/{2}/{3}/{4}/{5}", UserID, RequestTypeID, newRequestDetails, StatusID, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+
+            int Result = 99;
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+
+            using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+                }
+                return Result;
+            
+        }
+
+        public static async Task<int> AS_InsertHelpRequest2(string UserID, string RequestTypeID, string RequestDetails, string StatusID)
+        {
+            string newRequestDetails = MakeInterNetString(RequestDetails);
+            string WebPath = string.Format("http://mobi.example:7077/mobi/InsertHelpRequest2/{0}/{1}/{2}/{3}/{4}/{5}", UserID, RequestTypeID, newRequestDetails, StatusID, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+
+            int Result = 99;
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+
+            using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+                }
+                return Result;
+
+        }
+        public static DataTable GetYears(string Model)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/Year/{0}/{1}/{2}/{3}/{4}", Model, SharedGlobals.Site.ToString(), SharedGlobals.Region.ToString(), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            using (HttpWebResponse response = JsonRequest.GetResponse() as HttpWebResponse)
+            {
+                if (response.StatusCode != HttpStatusCode.OK)
+                    System.Console.Out.WriteLine("Error fetching data. Server returned status code: {0}", response.StatusCode);
+
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    DT = MakeDTfromREsponse(CleanJsonString(content));
+                }
+                return DT;
+            }
+
+        }
+
+        public static async Task<DataTable> AS_GetYears(string Model)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/Year/{0}/{1}/{2}/{3}/{4}", Model, SharedGlobals.Site.ToString(), SharedGlobals.Region.ToString(), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+
+                using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    DT = MakeDTfromREsponse(CleanJsonString(content));
+                }
+                return DT;
+
+        }
+
+        public static string MakeInterNetString(string Input)
+        {
+            string Results = Input.Replace(" ", "%20");
+            return Results;
+        }
+
+        public static string GetSpaMenuFromSN(string SN)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/Mobi/SNSpaData/{0}/{1}/{2}", SN, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            string Result = string.Empty;
+
+            using (HttpWebResponse response = JsonRequest.GetResponse() as HttpWebResponse)
+            {
+                if (response.StatusCode != HttpStatusCode.OK)
+                    System.Console.Out.WriteLine("Error fetching data. Server returned status code: {0}", response.StatusCode);
+
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    Result = (string)new BinaryFormatter().Deserialize(ms);
+                }
+                return Result;
+            }
+
+        }
+
+        public static async Task<string> AS_GetSpaMenuFromSN(string SN)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/Mobi/SNSpaData/{0}/{1}/{2}", SN, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            string Result = string.Empty;
+
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+
+            using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    return (string)new BinaryFormatter().Deserialize(ms);
+                }
+
+        }
+
+        public static async Task<string> AS_GetSpaMenuFromSN(string SN, int MSite)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/Mobi/SNSpaData2/{0}/{1}/{2}/{3}", SN, MSite, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            string Result = string.Empty;
+
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+
+            using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+            {
+                var content = reader.ReadToEnd();
+                if (string.IsNullOrWhiteSpace(content))
+                {
+                    System.Console.Out.WriteLine("Response contained empty body...");
+                }
+                string Temp1 = content.Replace("\"", "");
+                string Temp2 = Temp1.Replace("\\", "");
+
+                MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                return (string)new BinaryFormatter().Deserialize(ms);
+            }
+
+        }
+
+        public static DataTable GetSpaDetails(string Model, string Year)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/SpaData/{0}/{1}/{2}/{3}/{4}", MakeInterNetString(Model), Year, SharedGlobals.Region.ToString(), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            using (HttpWebResponse response = JsonRequest.GetResponse() as HttpWebResponse)
+            {
+                if (response.StatusCode != HttpStatusCode.OK)
+                    System.Console.Out.WriteLine("Error fetching data. Server returned status code: {0}", response.StatusCode);
+
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                }
+
+                return DT;
+            }
+        }
+
+        public static async Task<DataTable> AS_GetSpaDetails(string Model, string Year)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/SpaData/{0}/{1}/{2}/{3}/{4}", MakeInterNetString(Model), Year, SharedGlobals.Region.ToString(), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+
+                using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                }
+
+                return DT;
+        }
+
+        public static DataTable GetLeafItemsNoDiagram(string ParentGroup, string ChildGroup, string Model, string Year)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/TopMenu/{0}/{1}/{2}/{3}/{4}/{5}/{6}", ParentGroup, ChildGroup, SharedGlobals.Region.ToString(), MakeInterNetString(Model), MakeInterNetString(Year), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            using (HttpWebResponse response = JsonRequest.GetResponse() as HttpWebResponse)
+            {
+                if (response.StatusCode != HttpStatusCode.OK)
+                    System.Console.Out.WriteLine("Error fetching data. Server returned status code: {0}", response.StatusCode);
+
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                }
+
+                return DT;
+            }
+        }
+
+        public static async Task<DataTable> AS_GetLeafItemsNoDiagram(string ParentGroup, string ChildGroup, string Model, string Year)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/TopMenu/{0}/{1}/{2}/{3}/{4}/{5}/{6}", ParentGroup, ChildGroup, SharedGlobals.Region.ToString(), MakeInterNetString(Model), MakeInterNetString(Year), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+
+                using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                }
+
+                return DT;
+        }
+        public static DataTable GetItemThumbAndDescription(string Model, string Year, string ImageID)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/ItemData/{0}/{1}/{2}/{3}/{4}/{5}", MakeInterNetString(Model), Year, SharedGlobals.Region.ToString(), ImageID, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            using (HttpWebResponse response = JsonRequest.GetResponse() as HttpWebResponse)
+            {
+                if (response.StatusCode != HttpStatusCode.OK)
+                    System.Console.Out.WriteLine("Error fetching data. Server returned status code: {0}", response.StatusCode);
+
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                }
+
+                return DT;
+            }
+        }
+
+        public static bool NeedUpdate(double PRDCode, int Device, int Site)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/Mobi/NeedUpdate/{0}/{1}/{2}/{3}/{4}", PRDCode, Device, Site, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            bool Result = false;
+
+            using (StreamReader reader = new StreamReader(JsonRequest.GetResponse().GetResponseStream()))
+            {
+                string content = reader.ReadToEnd();
+                if (string.IsNullOrWhiteSpace(content))
+                {
+                    Result = false;
+                }
+                else
+                {
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
+
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
+                    Result = (bool)new BinaryFormatter().Deserialize(ms);
+                }
+                return Result;
+            }
+        }
+
+        public static async Task<DataTable> AS_GetUpdateDetails(int Site, int Device)
+        {
+            DataTable DT = new DataTable();
+            string WebPath = string.Format("http://mobi.example:7077/mobi/GetUpdateDetails/{0}/{1}/{2}/{3}", Device, Site, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+            using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+            {
+                var content = reader.ReadToEnd();
+                if (string.IsNullOrWhiteSpace(content))
+                {
+                    System.Console.Out.WriteLine("Response contained empty body...");
+                }
+                string Temp1 = content.Replace("\"", "");
+                string Temp2 = Temp1.Replace("\\", "");
+
+                MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+            }
+            return DT;
+        }
+
+        public static async Task<DataTable> AS_GetSecondLevelDiagramData(string Model, string Year, string ImageID)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/SecondLevelDiagram/{0}/{1}/{2}/{3}/{4}/{5}", MakeInterNetString(Model), Year, SharedGlobals.Region.ToString(), ImageID, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+                using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                }
+
+                return DT;
+        }
+
+        public static async Task<DataTable> AS_GetItemThumbAndDescription(string Model, string Year, string ImageID)
+        {
+            string WebPath = string.Format("http://mobi.example:7077/mobi/ItemData/{0}/{1}/{2}/{3}/{4}/{5}", MakeInterNetString(Model), Year, SharedGlobals.Region.ToString(), ImageID, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+
+            var JsonRequest = WebRequest.Create(WebPath);
+            JsonRequest.ContentType = "application/json";
+            JsonRequest.Method = "GET";
+            DataTable DT = new DataTable();
+
+            WebResponse Response = await JsonRequest.GetResponseAsync();
+
+                using (StreamReader reader = new StreamReader(Response.GetResponseStream()))
+                {
+                    var content = reader.ReadToEnd();
+                    if (string.IsNullOrWhiteSpace(content))
+                    {
+                        System.Console.Out.WriteLine("Response contained empty body...");
+                    }
+                    string Temp1 = content.Replace("\"", "");
+                    string Temp2 = Temp1.Replace("\\", "");
+
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                }
+
+                return DT;
+        }
+
+        public static string CleanJsonString(string Json)
+        {
+            return Json.Replace("u0027","'").Replace("\\", "").Replace("\"[", "").Replace("]\"", "").Replace("},{", "}|{");
+        }
+
+        public static DataTable MakeDTfromREsponse(string response)
+        {
+            DataTable Result = new DataTable();
+            string[] Temp1 = response.Split('|');
+            foreach (string Temp2 in Temp1)
+            {
+                if (Temp1.GetLength(0) > 1)
+                {
+                    string[] RowData = Temp2.Split(':');
+                    Int16 Counter = 1;
+                    string ColumnName = string.Empty;
+
+                    foreach (string t1 in RowData)
+                    {
+                        string Temp5 = string.Empty;
+
+                        if (t1.Contains("\""))
+                        {
+                            Temp5 = t1.Substring(t1.IndexOf('"') + 1, t1.LastIndexOf('"') - (t1.IndexOf('"') + 1));
+                        }
+                        else
+                        {
+                            Regex reg = new Regex("[^\\d]");
+                            Temp5 = reg.Replace(t1, "");
+                        }
+
+
+                        if (Counter % 2 == 0)
+                        {
+
+                            DataRow DR = Result.NewRow();
+                            DR[ColumnName] = Temp5;
+                            Result.Rows.Add(DR);
+                        }
+                        else
+                        {
+                            ColumnName = Temp5;
+                            if (!Result.Columns.Contains(Temp5))
+                            {
+                                Result.Columns.Add(Temp5);
+                            }
+                        }
+                        Counter = ++Counter;
+                    }
+                }
+                else
+                  {
+                    Dictionary<string, string> Data = new Dictionary<string, string>();
+                    string[] Temp3 = Temp2.Replace("\",\"", "\"|\"").Replace(",\"", "|\"").Split('|');
+
+                    foreach (string Temp4 in Temp3)
+                    {
+                        string[] pairs = Temp4.Split(':');
+                        Data.Add(pairs[0], pairs[1]);
+                    }
+
+                    //Adding columns from first pair of the row.
+                    foreach (KeyValuePair<string, string> kvp in Data)
+                    {
+                        string ColumnName = kvp.Key;
+                        try
+                        {
+                            ColumnName = ColumnName.Replace("{", "");
+                        }
+                        catch (Exception E)
+                        {
+                            System.Console.Out.WriteLine(E);
+                        }
+
+                        try
+                        {
+                            ColumnName = ColumnName.Replace("\"", "");
+                        }
+                        catch
+                        {
+
+                        }
+
+                        try
+                        {
+                            ColumnName = ColumnName.Replace("}", "");
+                        }
+                        catch
+                        {
+
+                        }
+
+                        Result.Columns.Add(ColumnName);
+                    }
+
+                    // Adding the row
+                    DataRow DT = Result.NewRow();
+                    foreach (KeyValuePair<string, string> kvp in Data)
+                    {
+                        string ColumnName = kvp.Key;
+                        string ColumnValue = kvp.Value;
+
+                        try
+                        {
+                            ColumnValue = ColumnValue.Replace("{", "");
+                        }
+                        catch { }
+                        try
+                        {
+                            if (kvp.Key.Contains("Dementions"))
+                            {
+                                ColumnValue = ColumnValue.Substring(1);
+                                ColumnValue = ColumnValue.Substring(0, ColumnValue.Length - 1);
+                            }
+                            else if (kvp.Key.Contains("ImageData"))
+                            {
+                                string M = kvp.Value;
+                                System.Console.Out.WriteLine(M);
+                            }
+                            else
+                            {
+                                ColumnValue = ColumnValue.Replace("\"", "");
+                            }
+                        }
+                        catch
+                        {
+                        }
+
+                        try
+                        {
+                            ColumnValue = ColumnValue.Replace("}", "");
+                        }
+                        catch
+                        {
+
+                        }
+
+                        try
+                        {
+                            ColumnName = ColumnName.Replace("{", "");
+                        }
+                        catch { }
+
+                        try
+                        {
+                            ColumnName = ColumnName.Replace("\"", "");
+                        }
+                        catch
+                        {
+
+                        }
+
+                        try
+                        {
+                            ColumnName = ColumnName.Replace("}", "");
+                        }
+                        catch
+                        {
+
+                        }
+                        DT[ColumnName] = ColumnValue;
+                    }
+                    Result.Rows.Add(DT); ;
+                }
+            }
+
+
+            return Result;
+        }
+
+    }
+
+}
