@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Android.AccessibilityServices;
-using Android.Content;
-using Android.Net;
 using System.IO;
 using System.Net;
 using System.Runtime.Serialization.Formatters.Binary;

@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using SELTAVO;
 using System.Data;
-using BottomNavigationBar;
 using ZXing.Net.Mobile.Forms;
 using System.Diagnostics;
 using Plugin.Messaging;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Xamarin.Forms;
 using Plugin.Messaging;
-using XLabs.Ioc;
 
 namespace SELTAVO
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Xamarin.Forms;
-using SELTAVO.Pages;
 using System.Data;
 
 namespace SELTAVO
@@ -49,7 +48,7 @@ namespace SELTAVO
                         //Display SubMenu
                         Dictionary<string, string> SubMenu = new Dictionary<string, string> { };
                         IsBusy = true;
-						SubMenu = await SharedData.AS_GetNextLevelDetailSelection(ModelSent: Model, YearSent: Year, ParentNodeKeyStringSent: ItemData[2].ToString());
+						SubMenu = await SharedData.AS_GetNextLevelDetailSelection(Model: Model, Year: Year, ParentNodeID: ItemData[2].ToString());
                         IsBusy = false;
                         await Navigation.PushAsync(new ComponentMenuListing(Make, Model, Year, ItemData[0], ItemData[2].ToString(), itemKVP.Key, SubMenu));
                         break;
@@ -59,7 +58,7 @@ namespace SELTAVO
                         //Launch Item Menu page
                         DataTable IBRS = new DataTable();
                         IsBusy = true;
-                        IBRS = await SharedData.AS_GetItemThumbAndDescription(ModelSent: Model, YearSent: Year, ItemChildSKU: ItemData[1]);
+                        IBRS = await SharedData.AS_GetItemThumbAndDescription(Model: Model, Year: Year, ImageID: ItemData[1]);
                         IsBusy = false;
 
                         if (IBRS.Rows.Count == 0)
@@ -117,7 +116,7 @@ namespace SELTAVO
                             Child = ItemData[4];
                         }
 
-						LeafNoDiagram = await SharedData.AS_GetLeafItemsNoDiagram(StrippedBOM: Parent, StrippedEOM: Child, model: Model, year: Year);
+						LeafNoDiagram = await SharedData.AS_GetLeafItemsNoDiagram(ParentGroup: Parent, ChildGroup: Child, Model: Model, Year: Year);
                         IsBusy = false;
 
                         await Navigation.PushAsync(new ComponentMenuLeafNoDiagram(Parent, Child, Model, Year, Make, itemKVP.Key, LeafNoDiagram));
