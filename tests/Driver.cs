@@ -18,7 +18,7 @@ namespace SELTAVO.Tests
     public static class Driver
     {
         public static readonly string DataFolder = AppContext.BaseDirectory;
-        static readonly Lazy<IWebProxy> Service = new Lazy<IWebProxy>(() =>
+        static readonly Lazy<IWebProxy> Running = new Lazy<IWebProxy>(() =>
             new WebProxy(MobiService.Start("http://127.0.0.1:0", Path.Combine(DataFolder, "MobiData.json")).Urls.First()));
 
         // A proxy where nothing listens: the service is down.
@@ -31,12 +31,15 @@ namespace SELTAVO.Tests
             return new WebProxy("http://127.0.0.1:" + port);
         }
 
+        // Points the app at the service stand-in, or at a port where nothing listens.
+        public static void Service(bool up) => WebRequest.DefaultWebProxy = up ? Running.Value : Down();
+
         public static string KeptLog => File.ReadAllText(Path.Combine(DataFolder, "MobiService.log"));
 
         // A new start of the app, as a new process would begin it; the saved properties stay only when asked.
         public static App Start(bool serviceUp = true, bool keepProperties = false)
         {
-            WebRequest.DefaultWebProxy = serviceUp ? Service.Value : Down();
+            Service(serviceUp);
             Application.PropertiesFile = Path.Combine(DataFolder, "Properties.json");
             if (!keepProperties) File.Delete(Application.PropertiesFile);
             SharedGlobals.IsLoggedIn = false;
