@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using System.Threading;
 using Plugin.Messaging;
 using SELTAVO;
@@ -71,6 +72,27 @@ namespace SELTAVO.Tests
         }
 
         public static Page Front => Application.Current.PageInFront;
+
+        // Brings a tab of HomeRoot to the front.
+        public static Page Tab(string title)
+        {
+            TabbedPage root = (TabbedPage)Application.Current.MainPage;
+            root.CurrentPage = root.Children.First(tab => tab.Title.StartsWith(title));
+            return Front;
+        }
+
+        // The back button.
+        public static void Back() => Front.Navigation.PopAsync();
+
+        // What the service's data file holds, to compare with what a page shows.
+        public static JsonNode Data => JsonNode.Parse(File.ReadAllText(Path.Combine(DataFolder, "MobiData.json")));
+
+        public static byte[] Bytes(ImageSource source)
+        {
+            MemoryStream bytes = new MemoryStream();
+            ((StreamImageSource)source).Stream().CopyTo(bytes);
+            return bytes.ToArray();
+        }
 
         public static T Until<T>(Func<T> what, int seconds = 20) where T : class
         {

@@ -45,6 +45,7 @@ namespace Xamarin.Forms
 
         void SetContext(object context)
         {
+            if (Equals(context, bindingContext)) return;
             if (source != null) source.PropertyChanged -= SourceChanged;
             bindingContext = context;
             source = context as INotifyPropertyChanged;
