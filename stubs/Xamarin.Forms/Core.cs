@@ -167,15 +167,14 @@ namespace Xamarin.Forms
         public Func<Stream> Stream { get; set; }
     }
 
-    public enum NamedSize { Default, Micro, Small, Medium, Large }
-    public enum FontAttributes { None, Bold, Italic }
+    public enum NamedSize { Small, Medium, Large }
+    public enum FontAttributes { None, Bold }
     public enum StackOrientation { Vertical, Horizontal }
-    public enum Aspect { AspectFit, AspectFill, Fill }
-    [Flags] public enum AbsoluteLayoutFlags { None = 0, XProportional = 1, YProportional = 2, WidthProportional = 4, HeightProportional = 8, PositionProportional = 3, SizeProportional = 12, All = 15 }
+    public enum Aspect { AspectFit }
+    [Flags] public enum AbsoluteLayoutFlags { None = 0, PositionProportional = 3, All = 15 }
 
     public sealed class Keyboard
     {
-        public static Keyboard Default { get; } = new Keyboard();
         public static Keyboard Chat { get; } = new Keyboard();
     }
 

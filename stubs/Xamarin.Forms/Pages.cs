@@ -47,14 +47,8 @@ namespace Xamarin.Forms
             }
         }
 
-        // The platform starts the app: OnStart, then the main page appears.
-        public void SendStart()
-        {
-            OnStart();
-            MainPage.SendAppearing();
-        }
-
-        protected virtual void OnStart() { }
+        // The platform starts the app: the main page appears.
+        public void SendStart() => MainPage.SendAppearing();
 
         // Strings and bools live on into the next start; other values only for this run.
         public Task SavePropertiesAsync()

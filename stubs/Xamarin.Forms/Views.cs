@@ -300,7 +300,7 @@ namespace Xamarin.Forms
 
     public interface IGestureRecognizer { }
 
-    public enum GestureStatus { Started, Running, Completed, Canceled }
+    public enum GestureStatus { Started, Running, Completed }
 
     public class PinchGestureUpdatedEventArgs : EventArgs
     {
