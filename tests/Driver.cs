@@ -85,7 +85,7 @@ namespace SELTAVO.Tests
         public static void Back() => Front.Navigation.PopAsync();
 
         // What the service's data file holds, to compare with what a page shows.
-        public static JsonNode Data => JsonNode.Parse(File.ReadAllText(Path.Combine(DataFolder, "MobiData.json")));
+        public static readonly JsonNode Data = JsonNode.Parse(File.ReadAllText(Path.Combine(DataFolder, "MobiData.json")));
 
         public static byte[] Bytes(ImageSource source)
         {
