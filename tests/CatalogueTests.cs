@@ -76,7 +76,10 @@ namespace SELTAVO.Tests
             Tap(Tab("SPA"), "Search By Serial");
             Tap(Until<SearchSpaSN>(), "Press To Scan");
 
-            Until<ScanPage>().Scan(new Result("NC21000789", null, null, BarcodeFormat.CODE_128));
+            ScanPage scan = Until<ScanPage>();
+            scan.Scan(new Result("NC21000789", null, null, BarcodeFormat.CODE_128));
+            // the camera reads the code again before the page is gone
+            scan.Scan(new Result("NC21000789", null, null, BarcodeFormat.CODE_128));
             Page search = Until<SearchSpaSN>();
             Assert.Equal("NC21000789", Find<Entry>(search).Text);
             Tap(search, "Search");
@@ -115,6 +118,10 @@ namespace SELTAVO.Tests
 
             Select(List, "Pumps");
             Assert.Equal(new[] { "Jet Pump", "Pump Fittings" }, Until(() => Front.Title == "Pumps" ? List : null).Cells.Select(cell => Texts(cell).Single()));
+            Back();
+            // back on the list, the same entry opens again
+            Select(List, "Pumps");
+            Until(() => Front.Title == "Pumps" ? List : null);
             Back();
 
             Select(List, "Jets");
@@ -160,12 +167,37 @@ namespace SELTAVO.Tests
             Assert.Equal("Turn left to release from the wall fitting.", Find<Editor>(part).Text);
             Assert.Equal(DataImage(Item("2001")["Image"]), Bytes(Find<Image>(part).Source));
             Back();
+            Select(List, "2001");
+            Until<DetailPart>();
+            Back();
             Back();
 
             Select(List, "Filters");
             Until<ComponentMenuLeafNoDiagram>();
             Select(List, "4002");
             Assert.Equal("Filter Lid", Texts(Until<DetailPart>())[1]);
+            Back();
+            Select(List, "4002");
+            Until<DetailPart>();
+        }
+
+        [Fact]
+        public void CellsTheListRebindsShowTheirNewRowOrNone()
+        {
+            Tap(OpenSpa("SA19000123"), "Components");
+            Until<ComponentMenuListing>();
+            List.Cells[0].BindingContext = null;
+
+            Select(List, "Jets");
+            Until<ComponentMenuLeaf>();
+            List.Cells[0].BindingContext = null;
+            Back();
+
+            Select(List, "Filters");
+            Until<ComponentMenuLeafNoDiagram>();
+            List.Cells[0].BindingContext = List.Cells[1].BindingContext;
+            Assert.Equal(new[] { "4002", "", "Filter Lid" }, Texts(List.Cells[0]));
+            List.Cells[0].BindingContext = null;
         }
 
         [Fact]

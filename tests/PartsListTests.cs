@@ -100,6 +100,13 @@ namespace SELTAVO.Tests
             Assert.Contains("InsertHelpRequest2\t101\t2\tNeed a seal kit for 1001\t1", KeptLog);
             Until(() => types.SelectedIndex == -1 ? types : null);
             Assert.Equal("", Find<Editor>(help).Text);
+
+            Pick(types, "App Issue");
+            Find<Editor>(help).Text = "Scan button does nothing";
+            Service(up: false);
+            Tap(help, "Send");
+            Assert.StartsWith("Data Service Currently Not Available", NextAlert().Message);
+            Assert.Equal("Scan button does nothing", Find<Editor>(help).Text);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xamarin.Forms;
 using Xunit;
@@ -52,7 +53,9 @@ namespace SELTAVO.Tests
 
             Start(keepProperties: true);
             Assert.Equal("dealer", Find<Entry>(Front, entry => !entry.IsPassword).Text);
-            Assert.Equal("Spa-2026", Find<Entry>(Front, entry => entry.IsPassword).Text);
+            // the password is not kept on the device
+            Assert.Equal("", Find<Entry>(Front, entry => entry.IsPassword).Text);
+            Assert.DoesNotContain("Spa-2026", File.ReadAllText(Application.PropertiesFile));
             Switch remember = Find<Switch>(Front);
             Assert.True(remember.IsToggled);
             remember.IsToggled = false;
@@ -75,6 +78,10 @@ namespace SELTAVO.Tests
             Tap(Front, "Login");
 
             Assert.StartsWith(message, NextAlert().Message);
+            Assert.IsType<Logon>(Front);
+
+            // the back button closes Logon, and Home puts it back: a refused user is not logged in
+            Front.Navigation.PopModalAsync();
             Assert.IsType<Logon>(Front);
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Net;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Xamarin.Forms;
 using System.Text.RegularExpressions;
@@ -153,7 +154,7 @@ namespace SELTAVO
                     content = content.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
-                    Result = (Dictionary<string,string>)new BinaryFormatter().Deserialize(ms);
+                    Result = (Dictionary<string,string>)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
                 return Result;
@@ -187,7 +188,7 @@ namespace SELTAVO
                 content = content.Replace("\\", "");
 
                 MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
-                return (Dictionary<string, string>)new BinaryFormatter().Deserialize(ms);
+                return (Dictionary<string, string>)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
             }
 
         }
@@ -222,7 +223,7 @@ namespace SELTAVO
                     content = content.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
-                    Result = (Dictionary<string,string>)new BinaryFormatter().Deserialize(ms);
+                    Result = (Dictionary<string,string>)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
                 return Result;
@@ -255,7 +256,7 @@ namespace SELTAVO
                     content = content.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
-                    return (Dictionary<string, string>)new BinaryFormatter().Deserialize(ms);
+                    return (Dictionary<string, string>)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
         }
 
@@ -310,7 +311,7 @@ namespace SELTAVO
                 string Temp2 = Temp1.Replace("\\", "");
 
                 MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                return (DataTable)new BinaryFormatter().Deserialize(ms);
+                return (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
             }
         }
 
@@ -366,7 +367,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                    DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
                 return DT;
             }
@@ -394,7 +395,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    return (DataTable)new BinaryFormatter().Deserialize(ms);
+                    return (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
             
         }
@@ -424,7 +425,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                    DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
                 return DT;
             }
@@ -453,7 +454,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                    DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
                 return DT;
         }
@@ -483,7 +484,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                    DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
                 return DT;
             }
@@ -511,7 +512,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    return (DataTable)new BinaryFormatter().Deserialize(ms);
+                    return (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
         }
 
@@ -537,7 +538,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    Result = (Dictionary<string, int>)new BinaryFormatter().Deserialize(ms);
+                    Result = (Dictionary<string, int>)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
                 return Result;
@@ -729,7 +730,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    Result = (string)new BinaryFormatter().Deserialize(ms);
+                    Result = (string)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
                 return Result;
             }
@@ -758,7 +759,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    return (string)new BinaryFormatter().Deserialize(ms);
+                    return (string)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
         }
@@ -785,7 +786,7 @@ namespace SELTAVO
                 string Temp2 = Temp1.Replace("\\", "");
 
                 MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                return (string)new BinaryFormatter().Deserialize(ms);
+                return (string)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
             }
 
         }
@@ -815,7 +816,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                    DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
                 return DT;
@@ -844,7 +845,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                    DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
                 return DT;
@@ -875,7 +876,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                    DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
                 return DT;
@@ -904,7 +905,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                    DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
                 return DT;
@@ -934,7 +935,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                    DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
                 return DT;
@@ -964,7 +965,7 @@ namespace SELTAVO
 
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
-                    Result = (bool)new BinaryFormatter().Deserialize(ms);
+                    Result = (bool)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
                 return Result;
             }
@@ -991,7 +992,7 @@ namespace SELTAVO
                 string Temp2 = Temp1.Replace("\\", "");
 
                 MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
             }
             return DT;
         }
@@ -1018,7 +1019,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                    DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
                 return DT;
@@ -1046,7 +1047,7 @@ namespace SELTAVO
                     string Temp2 = Temp1.Replace("\\", "");
 
                     MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
-                    DT = (DataTable)new BinaryFormatter().Deserialize(ms);
+                    DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
                 return DT;
@@ -1222,6 +1223,26 @@ namespace SELTAVO
             return Result;
         }
 
+    }
+
+    // only lets the service's answers be read back as the tables, dictionaries, strings and booleans that SharedData asks for
+    internal sealed class ServiceAnswerBinder : SerializationBinder
+    {
+        private static readonly Type[] AnswerTypes = { typeof(DataTable), typeof(Version), typeof(bool), typeof(Dictionary<string, string>), typeof(Dictionary<string, int>),
+            typeof(KeyValuePair<string, string>), typeof(KeyValuePair<string, int>), Type.GetType("System.Collections.Generic.GenericEqualityComparer`1[[System.String]]") };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            foreach (Type AnswerType in AnswerTypes)
+            {
+                // the names of the type arguments are compared without their assemblies
+                if (Regex.Replace(AnswerType.FullName, ", [^\\[\\]]*", "") == Regex.Replace(typeName, ", [^\\[\\]]*", ""))
+                {
+                    return AnswerType;
+                }
+            }
+            throw new SerializationException("Unexpected type in service response.");
+        }
     }
 
 }

@@ -198,7 +198,6 @@ public class Logon : ContentPage
                         IsBusy = false;
                         if (Results == 1)
                         {
-                            SharedGlobals.IsLoggedIn = true;
                             IsBusy = true;
                             SharedGlobals.dtUserData = await SharedData.AS_GetUserDetail(txtUserName.Text);
                             IsBusy = false;
@@ -207,6 +206,7 @@ public class Logon : ContentPage
                                 SharedGlobals.dtUserData.Rows[0]["MobileAccess"].ToString() == "1" &&
                                 (Convert.ToInt32(SharedGlobals.dtUserData.Rows[0]["site"].ToString()) & SharedGlobals.Site) == SharedGlobals.Site)
                             {
+                                SharedGlobals.IsLoggedIn = true;
                                 IsBusy = true;
                                 DateTime LogonDateTime = DateTime.Now;
                                 string DateTimeLogon = string.Format("{0}-{1}-{2} {3}:{4}:{5}", LogonDateTime.Month.ToString(), LogonDateTime.Day.ToString(), LogonDateTime.Year.ToString(), LogonDateTime.Hour.ToString(), LogonDateTime.Minute.ToString(), LogonDateTime.Second.ToString());
@@ -227,7 +227,7 @@ public class Logon : ContentPage
                             if (SharedGlobals.SaveUserName)
                             {
                                 Application.Current.Properties["UserID"] = txtUserName.Text;
-                                Application.Current.Properties["UserPWD"] = txtPassword.Text;
+                                Application.Current.Properties["UserPWD"] = string.Empty;
 
                                 await Application.Current.SavePropertiesAsync();
                             }

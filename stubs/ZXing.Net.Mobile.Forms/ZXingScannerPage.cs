@@ -10,7 +10,15 @@ namespace ZXing.Net.Mobile.Forms
     {
         public event Action<Result> OnScanResult;
 
+        // The camera scans while this is on: from when the page appears.
+        public bool IsScanning { get; set; }
+
+        protected override void OnAppearing() => IsScanning = true;
+
         // The camera reads a code.
-        public void Scan(Result result) => OnScanResult?.Invoke(result);
+        public void Scan(Result result)
+        {
+            if (IsScanning) OnScanResult?.Invoke(result);
+        }
     }
 }

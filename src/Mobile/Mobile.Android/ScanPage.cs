@@ -11,6 +11,7 @@ namespace SELTAVO
             Title = "Scan";
             OnScanResult += (Result) =>
             {
+                IsScanning = false; // one code, one return to the search
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     SharedGlobals.BarCodeData = Result.Text;

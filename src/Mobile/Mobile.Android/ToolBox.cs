@@ -81,6 +81,7 @@ namespace SELTAVO
 				{
 					SharedGlobals.MyToolBox.Clear();
                     SharedGlobals.ActualItemCount = 0;
+                    SharedGlobals.ToolBoxUpdated = true;
 					await DisplayAlert("My Parts List", "List Cleared", "Ok");
 					MessagingCenter.Send<ToolBox>(this, "Clear");
 				}

@@ -155,10 +155,14 @@ namespace SELTAVO
                 entRequest.Text = string.Empty;
                 pkrSupportType.SelectedIndex = -1;
             }
-            catch
+            catch (ArgumentOutOfRangeException)
             {
                 await DisplayAlert("Send Request", "Please Select a Request Type", "OK");
                 return;
+            }
+            catch
+            {
+                await DisplayAlert("Send Request", "Data Service Currently Not Available.  Please Try again later or contact support", "OK");
             }
         }
 

@@ -38,6 +38,8 @@ namespace SELTAVO
             // Subscriptions
             lstView.ItemSelected += async (sender, e) =>
             {
+                if (e.SelectedItem == null) return;
+                lstView.SelectedItem = null; // so the same entry opens again once back
                 KeyValuePair<string, string> itemKVP = (KeyValuePair<string, string>)e.SelectedItem;
                 var ItemData = itemKVP.Value.Split(',');
 

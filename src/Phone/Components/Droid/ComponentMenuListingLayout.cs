@@ -11,7 +11,7 @@ namespace SELTAVO
 
             BindingContextChanged += (object sender, EventArgs e) =>
             {
-                var x = (System.Collections.Generic.KeyValuePair<string, string>)BindingContext;
+                var x = (System.Collections.Generic.KeyValuePair<string, string>?)BindingContext;
                 lblMenuItem.SetBinding(Label.TextProperty,"Key");
             };
           

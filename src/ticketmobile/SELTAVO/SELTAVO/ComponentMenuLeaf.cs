@@ -34,6 +34,8 @@ namespace SELTAVO
             //This function happens when you click on a specfic item.
             lv.ItemSelected += async (sender, e) =>
             {
+                if (e.SelectedItem == null) return;
+                lv.SelectedItem = null; // so the same row opens again once back
                 IsBusy = true;
                 //DETAIL VIEW .. action 
                 // this should go to the detailpart page

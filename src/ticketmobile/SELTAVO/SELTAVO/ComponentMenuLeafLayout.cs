@@ -23,6 +23,7 @@ namespace SELTAVO
             {
                 //from the ROW that is bound.
                 DataRow ThisRowItem = (DataRow)BindingContext;
+                if (ThisRowItem == null) return;
 
                 lblMenuItem.Text = ThisRowItem.ItemArray[2].ToString();
                 lblMenuItemNumber.Text = ThisRowItem.ItemArray[1].ToString();

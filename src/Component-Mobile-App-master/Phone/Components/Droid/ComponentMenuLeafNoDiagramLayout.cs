@@ -23,11 +23,13 @@ namespace SELTAVO
             BindingContextChanged += (object sender, EventArgs e) =>
             {
                 System.Data.DataRow ThisRowItem = (DataRow)BindingContext;
+                if (ThisRowItem == null) return;
 
                 lblMenuItem.Text = ThisRowItem.ItemArray[2].ToString();
                 lblMenuItemNumber.Text = ThisRowItem.ItemArray[1].ToString();
                 try
 				{
+				    lblServiceNote.Text = string.Empty;
 				    if (ThisRowItem.ItemArray[3].ToString().Length > 0)
 				    {
 					    lblServiceNote.Text = "IMPORTANT INFORMATION AVAILABLE";
