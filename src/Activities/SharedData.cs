@@ -1233,10 +1233,11 @@ namespace SELTAVO
 
         public override Type BindToType(string assemblyName, string typeName)
         {
+            // the names of the type arguments are compared without their assemblies
+            string AnswerName = Regex.Replace(typeName, ", [^\\[\\]]*", "");
             foreach (Type AnswerType in AnswerTypes)
             {
-                // the names of the type arguments are compared without their assemblies
-                if (Regex.Replace(AnswerType.FullName, ", [^\\[\\]]*", "") == Regex.Replace(typeName, ", [^\\[\\]]*", ""))
+                if (Regex.Replace(AnswerType.FullName, ", [^\\[\\]]*", "") == AnswerName)
                 {
                     return AnswerType;
                 }
