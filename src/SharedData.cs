@@ -87,10 +87,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string TDk = CleanJsonString(content);
-                    if (TDk.Length > 10)
+                    string CleanJson = CleanJsonString(content);
+                    if (CleanJson.Length > 10)
                     {
-                        DT = MakeDTfromREsponse(TDk);
+                        DT = MakeDTfromResponse(CleanJson);
                     }
                 }
                 return DT;
@@ -114,10 +114,10 @@ namespace SELTAVO
                 {
                     System.Console.Out.WriteLine("Response contained empty body...");
                 }
-                string TDk = CleanJsonString(content);
-                if (TDk.Length > 10)
+                string CleanJson = CleanJsonString(content);
+                if (CleanJson.Length > 10)
                 {
-                    DT = MakeDTfromREsponse(TDk);
+                    DT = MakeDTfromResponse(CleanJson);
                 }
             }
 
@@ -281,10 +281,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string TDk = CleanJsonString(content);
-                    if (TDk.Length > 10)
+                    string CleanJson = CleanJsonString(content);
+                    if (CleanJson.Length > 10)
                     {
-                        DT = MakeDTfromREsponse(TDk);
+                        DT = MakeDTfromResponse(CleanJson);
                     }
                 }
                 return DT;
@@ -307,10 +307,10 @@ namespace SELTAVO
                 {
                     System.Console.Out.WriteLine("Response contained empty body...");
                 }
-                string Temp1 = content.Replace("\"", "");
-                string Temp2 = Temp1.Replace("\\", "");
+                content = content.Replace("\"", "");
+                content = content.Replace("\\", "");
 
-                MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                 return (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
             }
         }
@@ -333,10 +333,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string TDk = CleanJsonString(content);
-                    if (TDk.Length > 10)
+                    string CleanJson = CleanJsonString(content);
+                    if (CleanJson.Length > 10)
                     {
-                        DT = MakeDTfromREsponse(TDk);
+                        DT = MakeDTfromResponse(CleanJson);
                     }
                 }
                 return DT;
@@ -363,10 +363,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
                 return DT;
@@ -391,18 +391,18 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     return (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
             
         }
 
-        public static DataTable GetItemDetail(string IteMNum)
+        public static DataTable GetItemDetail(string ItemNum)
         {
-            string WebPath = string.Format("http://mobi.example:7077/mobi/ItemDetail/{0}/{1}/{2}", IteMNum, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+            string WebPath = string.Format("http://mobi.example:7077/mobi/ItemDetail/{0}/{1}/{2}", ItemNum, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
 
             var JsonRequest = WebRequest.Create(WebPath);
             JsonRequest.ContentType = "application/json";
@@ -421,20 +421,20 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
                 return DT;
             }
         }
 
-        public static async Task<DataTable> AS_GetItemDetail(string IteMNum)
+        public static async Task<DataTable> AS_GetItemDetail(string ItemNum)
         {
 
-            string WebPath = string.Format("http://mobi.example:7077/mobi/ItemDetail/{0}/{1}/{2}", IteMNum, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+            string WebPath = string.Format("http://mobi.example:7077/mobi/ItemDetail/{0}/{1}/{2}", ItemNum, SharedGlobals.ProductName, SharedGlobals.MakeSIG());
 
             var JsonRequest = WebRequest.Create(WebPath);
             JsonRequest.ContentType = "application/json";
@@ -450,10 +450,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
                 return DT;
@@ -480,10 +480,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
                 return DT;
@@ -508,10 +508,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     return (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
         }
@@ -534,10 +534,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     Result = (Dictionary<string, int>)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
@@ -563,8 +563,6 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
                 }
 
                 return Result;
@@ -590,8 +588,6 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
                 }
 
                 return Result;
@@ -616,8 +612,6 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
                 }
                 return Result;
             
@@ -641,8 +635,6 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
                 }
                 return Result;
 
@@ -668,7 +660,7 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    DT = MakeDTfromREsponse(CleanJsonString(content));
+                    DT = MakeDTfromResponse(CleanJsonString(content));
                 }
                 return DT;
             }
@@ -693,7 +685,7 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    DT = MakeDTfromREsponse(CleanJsonString(content));
+                    DT = MakeDTfromResponse(CleanJsonString(content));
                 }
                 return DT;
 
@@ -726,10 +718,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     Result = (string)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
                 return Result;
@@ -755,10 +747,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     return (string)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
@@ -782,10 +774,10 @@ namespace SELTAVO
                 {
                     System.Console.Out.WriteLine("Response contained empty body...");
                 }
-                string Temp1 = content.Replace("\"", "");
-                string Temp2 = Temp1.Replace("\\", "");
+                content = content.Replace("\"", "");
+                content = content.Replace("\\", "");
 
-                MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                 return (string)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
             }
 
@@ -812,10 +804,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
@@ -841,10 +833,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
@@ -872,10 +864,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
@@ -901,10 +893,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
@@ -931,10 +923,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
@@ -988,10 +980,10 @@ namespace SELTAVO
                 {
                     System.Console.Out.WriteLine("Response contained empty body...");
                 }
-                string Temp1 = content.Replace("\"", "");
-                string Temp2 = Temp1.Replace("\\", "");
+                content = content.Replace("\"", "");
+                content = content.Replace("\\", "");
 
-                MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                 DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
             }
             return DT;
@@ -1015,10 +1007,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
@@ -1043,10 +1035,10 @@ namespace SELTAVO
                     {
                         System.Console.Out.WriteLine("Response contained empty body...");
                     }
-                    string Temp1 = content.Replace("\"", "");
-                    string Temp2 = Temp1.Replace("\\", "");
+                    content = content.Replace("\"", "");
+                    content = content.Replace("\\", "");
 
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(Temp2));
+                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(content));
                     DT = (DataTable)new BinaryFormatter { Binder = new ServiceAnswerBinder() }.Deserialize(ms);
                 }
 
@@ -1058,30 +1050,30 @@ namespace SELTAVO
             return Json.Replace("u0027","'").Replace("\\", "").Replace("\"[", "").Replace("]\"", "").Replace("},{", "}|{");
         }
 
-        public static DataTable MakeDTfromREsponse(string response)
+        public static DataTable MakeDTfromResponse(string response)
         {
             DataTable Result = new DataTable();
-            string[] Temp1 = response.Split('|');
-            foreach (string Temp2 in Temp1)
+            string[] Records = response.Split('|');
+            foreach (string Record in Records)
             {
-                if (Temp1.GetLength(0) > 1)
+                if (Records.GetLength(0) > 1)
                 {
-                    string[] RowData = Temp2.Split(':');
+                    string[] RowData = Record.Split(':');
                     Int16 Counter = 1;
                     string ColumnName = string.Empty;
 
-                    foreach (string t1 in RowData)
+                    foreach (string Part in RowData)
                     {
-                        string Temp5 = string.Empty;
+                        string Token = string.Empty;
 
-                        if (t1.Contains("\""))
+                        if (Part.Contains("\""))
                         {
-                            Temp5 = t1.Substring(t1.IndexOf('"') + 1, t1.LastIndexOf('"') - (t1.IndexOf('"') + 1));
+                            Token = Part.Substring(Part.IndexOf('"') + 1, Part.LastIndexOf('"') - (Part.IndexOf('"') + 1));
                         }
                         else
                         {
                             Regex reg = new Regex("[^\\d]");
-                            Temp5 = reg.Replace(t1, "");
+                            Token = reg.Replace(Part, "");
                         }
 
 
@@ -1089,15 +1081,15 @@ namespace SELTAVO
                         {
 
                             DataRow DR = Result.NewRow();
-                            DR[ColumnName] = Temp5;
+                            DR[ColumnName] = Token;
                             Result.Rows.Add(DR);
                         }
                         else
                         {
-                            ColumnName = Temp5;
-                            if (!Result.Columns.Contains(Temp5))
+                            ColumnName = Token;
+                            if (!Result.Columns.Contains(Token))
                             {
-                                Result.Columns.Add(Temp5);
+                                Result.Columns.Add(Token);
                             }
                         }
                         Counter = ++Counter;
@@ -1106,11 +1098,11 @@ namespace SELTAVO
                 else
                   {
                     Dictionary<string, string> Data = new Dictionary<string, string>();
-                    string[] Temp3 = Temp2.Replace("\",\"", "\"|\"").Replace(",\"", "|\"").Split('|');
+                    string[] Fields = Record.Replace("\",\"", "\"|\"").Replace(",\"", "|\"").Split('|');
 
-                    foreach (string Temp4 in Temp3)
+                    foreach (string Field in Fields)
                     {
-                        string[] pairs = Temp4.Split(':');
+                        string[] pairs = Field.Split(':');
                         Data.Add(pairs[0], pairs[1]);
                     }
 
@@ -1149,7 +1141,7 @@ namespace SELTAVO
                     }
 
                     // Adding the row
-                    DataRow DT = Result.NewRow();
+                    DataRow DR = Result.NewRow();
                     foreach (KeyValuePair<string, string> kvp in Data)
                     {
                         string ColumnName = kvp.Key;
@@ -1169,8 +1161,7 @@ namespace SELTAVO
                             }
                             else if (kvp.Key.Contains("ImageData"))
                             {
-                                string M = kvp.Value;
-                                System.Console.Out.WriteLine(M);
+                                System.Console.Out.WriteLine(kvp.Value);
                             }
                             else
                             {
@@ -1213,9 +1204,9 @@ namespace SELTAVO
                         {
 
                         }
-                        DT[ColumnName] = ColumnValue;
+                        DR[ColumnName] = ColumnValue;
                     }
-                    Result.Rows.Add(DT); ;
+                    Result.Rows.Add(DR); ;
                 }
             }
 

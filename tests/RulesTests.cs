@@ -9,7 +9,7 @@ namespace SELTAVO.Tests
         [Fact]
         public void AnswerOfSeveralRowsBecomesOneColumnTable()
         {
-            DataTable table = SharedData.MakeDTfromREsponse(SharedData.CleanJsonString("\"[{\\\"Line\\\":\\\"Soldelin\\\"},{\\\"Line\\\":\\\"Dealer\\\\u0027s Own\\\"}]\""));
+            DataTable table = SharedData.MakeDTfromResponse(SharedData.CleanJsonString("\"[{\\\"Line\\\":\\\"Soldelin\\\"},{\\\"Line\\\":\\\"Dealer\\\\u0027s Own\\\"}]\""));
 
             Assert.Equal("Line", Assert.Single(table.Columns.Cast<DataColumn>()).ColumnName);
             Assert.Equal(new[] { "Soldelin", "Dealer's Own" }, table.Rows.Cast<DataRow>().Select(row => row[0]));
@@ -18,7 +18,7 @@ namespace SELTAVO.Tests
         [Fact]
         public void AnswerOfOneRowKeepsItsColumns()
         {
-            DataTable table = SharedData.MakeDTfromREsponse(SharedData.CleanJsonString("\"[{\\\"Model\\\":\\\"Soldelin Aurora\\\",\\\"Year\\\":\\\"2019\\\"}]\""));
+            DataTable table = SharedData.MakeDTfromResponse(SharedData.CleanJsonString("\"[{\\\"Model\\\":\\\"Soldelin Aurora\\\",\\\"Year\\\":\\\"2019\\\"}]\""));
 
             DataRow row = Assert.Single(table.Rows.Cast<DataRow>());
             Assert.Equal("Soldelin Aurora", row["Model"]);
