@@ -15,7 +15,7 @@ namespace SELTAVO
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    HomeRootRenderer.BOOM();
+                    HomeRootRenderer.UpdateBadge();
                 }); 
             }); 
 			#region View Controls

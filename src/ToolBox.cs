@@ -22,7 +22,7 @@ namespace SELTAVO
 			{
 				Device.BeginInvokeOnMainThread(() =>
 				{
-					SELTAVO.Droid.Renderers.HomeRootRenderer.CLEAR();
+					SELTAVO.Droid.Renderers.HomeRootRenderer.ClearBadge();
 				});
 
 			});

@@ -13,7 +13,7 @@ namespace SELTAVO
 			{
 				Device.BeginInvokeOnMainThread(() =>
 				{
-					SELTAVO.Droid.Renderers.HomeRootRenderer.BOOM();
+					SELTAVO.Droid.Renderers.HomeRootRenderer.UpdateBadge();
 				});
 
 			});

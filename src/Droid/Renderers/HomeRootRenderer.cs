@@ -11,13 +11,13 @@ namespace SELTAVO.Droid.Renderers
         public HomeRootRenderer(HomeRoot Root)
         {
             MyListTab = Root.Children[3];
-            MessagingCenter.Subscribe<ComponentMenuLeafLayout>(this, "Boom", (Sender) => BOOM());
-            MessagingCenter.Subscribe<ComponentMenuLeafNoDiagramLayout>(this, "Boom", (Sender) => BOOM());
-            MessagingCenter.Subscribe<ToolBoxLayout>(this, "Boom", (Sender) => BOOM());
-            MessagingCenter.Subscribe<ToolBox>(this, "Clear", (Sender) => CLEAR());
+            MessagingCenter.Subscribe<ComponentMenuLeafLayout>(this, "Boom", (Sender) => UpdateBadge());
+            MessagingCenter.Subscribe<ComponentMenuLeafNoDiagramLayout>(this, "Boom", (Sender) => UpdateBadge());
+            MessagingCenter.Subscribe<ToolBoxLayout>(this, "Boom", (Sender) => UpdateBadge());
+            MessagingCenter.Subscribe<ToolBox>(this, "Clear", (Sender) => ClearBadge());
         }
 
-        public static void BOOM()
+        public static void UpdateBadge()
         {
             if (SharedGlobals.ActualItemCount > 0)
             {
@@ -25,11 +25,11 @@ namespace SELTAVO.Droid.Renderers
             }
             else
             {
-                CLEAR();
+                ClearBadge();
             }
         }
 
-        public static void CLEAR()
+        public static void ClearBadge()
         {
             MyListTab.Title = "MyList";
         }
