@@ -58,12 +58,12 @@ namespace SELTAVO
                     //Item coming with Diagram ItemData[1]
                     case "1":
                         //Launch Item Menu page
-                        DataTable IBRS = new DataTable();
+                        DataTable ItemThumbs = new DataTable();
                         IsBusy = true;
-                        IBRS = await SharedData.AS_GetItemThumbAndDescription(Model: Model, Year: Year, ImageID: ItemData[1]);
+                        ItemThumbs = await SharedData.AS_GetItemThumbAndDescription(Model: Model, Year: Year, ImageID: ItemData[1]);
                         IsBusy = false;
 
-                        if (IBRS.Rows.Count == 0)
+                        if (ItemThumbs.Rows.Count == 0)
                         {
                             //we have no image meaning we have no Diagram
                             //we need to re-workl another datatable for all the range listings.
@@ -94,7 +94,7 @@ namespace SELTAVO
                                                          ItemData[1],
                                                          ItemData[1],
                                                          itemKVP.Key, 
-                                                         IBRS));
+                                                         ItemThumbs));
                         }
                         break;
 

@@ -202,11 +202,11 @@ namespace SELTAVO
                 await this.Navigation.PushAsync(new ComponentMenuListing(Make, Model, Year, "99", "XX",
                                                                          "Components", dicRemainingComponents));
             };
-            var ttlMain = new AbsoluteLayout
+            var pnlMain = new AbsoluteLayout
             {
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
-            ttlMain.Padding = 2;
+            pnlMain.Padding = 2;
 
             AbsoluteLayout.SetLayoutFlags(lblDM, AbsoluteLayoutFlags.PositionProportional);
             AbsoluteLayout.SetLayoutFlags(AI, AbsoluteLayoutFlags.PositionProportional);
@@ -270,28 +270,28 @@ namespace SELTAVO
             AbsoluteLayout.SetLayoutBounds(AI, new Rectangle(0.5, 0.5, AbsoluteLayout.AutoSize,
                                               AbsoluteLayout.AutoSize));
 
-            ttlMain.Children.Add(lblDM);
-            ttlMain.Children.Add(lblDMs);
+            pnlMain.Children.Add(lblDM);
+            pnlMain.Children.Add(lblDMs);
 
-            ttlMain.Children.Add(lblWP);
-            ttlMain.Children.Add(lblWPs);
+            pnlMain.Children.Add(lblWP);
+            pnlMain.Children.Add(lblWPs);
 
-            ttlMain.Children.Add(lblWT);
-            ttlMain.Children.Add(lblWTs);
+            pnlMain.Children.Add(lblWT);
+            pnlMain.Children.Add(lblWTs);
 
-            ttlMain.Children.Add(lblER);
-            ttlMain.Children.Add(lblERs);
+            pnlMain.Children.Add(lblER);
+            pnlMain.Children.Add(lblERs);
 
-            ttlMain.Children.Add(lblOZ);
-            ttlMain.Children.Add(lblOZs);
+            pnlMain.Children.Add(lblOZ);
+            pnlMain.Children.Add(lblOZs);
 
-            ttlMain.Children.Add(lblFTR);
-            ttlMain.Children.Add(lblFTRs);
+            pnlMain.Children.Add(lblFTR);
+            pnlMain.Children.Add(lblFTRs);
 
-            ttlMain.Children.Add(btnOverhead);
-            ttlMain.Children.Add(btnComponents);
+            pnlMain.Children.Add(btnOverhead);
+            pnlMain.Children.Add(btnComponents);
 
-            ttlMain.Children.Add(AI);
+            pnlMain.Children.Add(AI);
 
             switch (Device.RuntimePlatform)
             {
@@ -305,7 +305,7 @@ namespace SELTAVO
                 Children =
                 {
                     lblMakeModelYear,
-                    ttlMain
+                    pnlMain
                 }
             };
             Content = StackLayout;

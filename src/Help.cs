@@ -6,7 +6,7 @@ namespace SELTAVO
 {
     public class Help : ContentPage
     {
-        static Label lblCompanyName = null;
+        static Label lblTitle = null;
         static Label lblRequestType = null;
         static Editor entRequest = null;
         static Label lblMessage = null;
@@ -23,7 +23,7 @@ namespace SELTAVO
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
 
-            lblCompanyName = new Label()
+            lblTitle = new Label()
             {
                 FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
                 FontAttributes = FontAttributes.Bold,
@@ -82,10 +82,10 @@ namespace SELTAVO
                 BorderWidth = 1
             };
 
-            GetRequestStuff();
+            LoadRequestTypes();
 
-            AbsoluteLayout.SetLayoutFlags(lblCompanyName, AbsoluteLayoutFlags.PositionProportional);
-            AbsoluteLayout.SetLayoutBounds(lblCompanyName, new Rectangle(0.5, 0.05, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
+            AbsoluteLayout.SetLayoutFlags(lblTitle, AbsoluteLayoutFlags.PositionProportional);
+            AbsoluteLayout.SetLayoutBounds(lblTitle, new Rectangle(0.5, 0.05, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             AbsoluteLayout.SetLayoutFlags(lblMessage, AbsoluteLayoutFlags.PositionProportional);
             AbsoluteLayout.SetLayoutBounds(lblMessage, new Rectangle(0.5, 0.16, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
@@ -105,7 +105,7 @@ namespace SELTAVO
             AbsoluteLayout.SetLayoutFlags(lblVersion, AbsoluteLayoutFlags.PositionProportional);
             AbsoluteLayout.SetLayoutBounds(lblVersion, new Rectangle(0.5, 0.8, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-            pnlMain.Children.Add(lblCompanyName);
+            pnlMain.Children.Add(lblTitle);
             pnlMain.Children.Add(lblMessage);
             pnlMain.Children.Add(lblRequestType);
             pnlMain.Children.Add(pkrSupportType);
@@ -129,7 +129,7 @@ namespace SELTAVO
             btnSubmit.Clicked += SendRequestData;
         }
 
-        public async void GetRequestStuff()
+        public async void LoadRequestTypes()
         {
             RequestTypes = await SharedData.AS_GetRequestTypes();
 
@@ -142,14 +142,14 @@ namespace SELTAVO
         private async void SendRequestData(object sender, EventArgs e)
         {
             int id = 0;
-            string supportRequestType = string.Empty;
+            string userID = string.Empty;
 
             try
             {
                 RequestTypes.TryGetValue(pkrSupportType.Items[pkrSupportType.SelectedIndex], out id);
-                SharedGlobals.UserDic.TryGetValue("UserID", out supportRequestType);
+                SharedGlobals.UserDic.TryGetValue("UserID", out userID);
 
-                await SharedData.AS_InsertHelpRequest2(supportRequestType, id.ToString(), entRequest.Text, "1");
+                await SharedData.AS_InsertHelpRequest2(userID, id.ToString(), entRequest.Text, "1");
 
                 await DisplayAlert("Send Request", "Your Request has been sent.", "OK");
                 entRequest.Text = string.Empty;

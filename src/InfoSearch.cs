@@ -192,12 +192,12 @@ namespace SELTAVO{
 		async void ActionSearchByEntry (object sender, EventArgs e)
 		{
 
-			DataTable dtUPSlines = await SharedData.AS_GetLines ();
+			DataTable dtLines = await SharedData.AS_GetLines ();
 
 			IsBusy = true;
 
 			// push the search graphical screen
-			await Navigation.PushAsync (new SearchSpaEntry (dtUPSlines));
+			await Navigation.PushAsync (new SearchSpaEntry (dtLines));
 
 			IsBusy = false;
 		}

@@ -17,7 +17,7 @@ namespace SELTAVO
             };
             AI.SetBinding(ActivityIndicator.IsVisibleProperty, "IsBusy");
             bool Model = false, Make = false, Year = false;
-            Button b = new Button
+            Button btnSearch = new Button
             {
                 Text = "Search",
                 BackgroundColor = SharedGlobals.TheameColor,
@@ -32,8 +32,8 @@ namespace SELTAVO
                 FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
                 FontAttributes = FontAttributes.Bold
             };
-            AbsoluteLayout Col1StackLayout = new AbsoluteLayout { VerticalOptions = LayoutOptions.FillAndExpand };
-            Col1StackLayout.Padding = new Thickness(2);
+            AbsoluteLayout MainLayout = new AbsoluteLayout { VerticalOptions = LayoutOptions.FillAndExpand };
+            MainLayout.Padding = new Thickness(2);
             Label lblBrand = new Label { Text = "Brand", HorizontalOptions = LayoutOptions.Center };
             Label lblModel = new Label { Text = "Model", HorizontalOptions = LayoutOptions.Center };
             Label lblYear = new Label { Text = "Year", HorizontalOptions = LayoutOptions.Center };
@@ -88,7 +88,7 @@ namespace SELTAVO
                 }
                 }
             };
-            b.Clicked += async (sender, e) =>
+            btnSearch.Clicked += async (sender, e) =>
             {
                 if (Make && Model != false && Year != false && pkrBrand.SelectedIndex != -1 && pkrModel.SelectedIndex != -1 && pkrYear.SelectedIndex != -1)
                 {
@@ -110,7 +110,7 @@ namespace SELTAVO
             AbsoluteLayout.SetLayoutFlags(pkrBrand, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutFlags(pkrModel, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutFlags(pkrYear, AbsoluteLayoutFlags.All);
-            AbsoluteLayout.SetLayoutFlags(b, AbsoluteLayoutFlags.All);
+            AbsoluteLayout.SetLayoutFlags(btnSearch, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutFlags(AI, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(lblBrand, new Rectangle(0.1, 0.1, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
             AbsoluteLayout.SetLayoutBounds(pkrBrand, new Rectangle(0.5, 0.2, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
@@ -119,15 +119,15 @@ namespace SELTAVO
             AbsoluteLayout.SetLayoutBounds(lblYear, new Rectangle(0.1, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
             AbsoluteLayout.SetLayoutBounds(pkrYear, new Rectangle(0.5, 0.6, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
             AbsoluteLayout.SetLayoutBounds(AI, new Rectangle(0.5, 0.8, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
-            AbsoluteLayout.SetLayoutBounds(b, new Rectangle(0.5, 1, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
-            Col1StackLayout.Children.Add(lblBrand);
-            Col1StackLayout.Children.Add(pkrBrand);
-            Col1StackLayout.Children.Add(lblModel);
-            Col1StackLayout.Children.Add(pkrModel);
-            Col1StackLayout.Children.Add(lblYear);
-            Col1StackLayout.Children.Add(pkrYear);
-            Col1StackLayout.Children.Add(AI);
-            Col1StackLayout.Children.Add(b);
+            AbsoluteLayout.SetLayoutBounds(btnSearch, new Rectangle(0.5, 1, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
+            MainLayout.Children.Add(lblBrand);
+            MainLayout.Children.Add(pkrBrand);
+            MainLayout.Children.Add(lblModel);
+            MainLayout.Children.Add(pkrModel);
+            MainLayout.Children.Add(lblYear);
+            MainLayout.Children.Add(pkrYear);
+            MainLayout.Children.Add(AI);
+            MainLayout.Children.Add(btnSearch);
             switch (Device.RuntimePlatform)
             {
                 case Device.iOS:
@@ -140,7 +140,7 @@ namespace SELTAVO
             {
                 Children = {
                       TitleLbl,
-                    Col1StackLayout,
+                    MainLayout,
 
                 }
             };

@@ -17,14 +17,14 @@ namespace SELTAVO
 
 		public SearchSpaSN()
 		{
-			Label brandheader = new Label
+			Label lblHeader = new Label
 			{
 				Text = "Enter Serial Number",
 				FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
 				FontAttributes = FontAttributes.Bold,
 				HorizontalOptions = LayoutOptions.CenterAndExpand
 			};
-			Label txtBigHeader = new Label
+			Label lblTitle = new Label
 			{
 				Text = "Search by Serial Number",
 				FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
@@ -90,18 +90,18 @@ namespace SELTAVO
 			btnScan.Clicked += onScanClicked;
 			btnSearch.Clicked += onSearchClicked;
 			AbsoluteLayout.SetLayoutFlags(txtSpaSN, AbsoluteLayoutFlags.All);
-			AbsoluteLayout.SetLayoutFlags(brandheader, AbsoluteLayoutFlags.All);
+			AbsoluteLayout.SetLayoutFlags(lblHeader, AbsoluteLayoutFlags.All);
 			AbsoluteLayout.SetLayoutFlags(btnSearch, AbsoluteLayoutFlags.All);
 			AbsoluteLayout.SetLayoutFlags(imgBarCode, AbsoluteLayoutFlags.All);
 
-			AbsoluteLayout.SetLayoutBounds(brandheader, new Rectangle(.20, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
+			AbsoluteLayout.SetLayoutBounds(lblHeader, new Rectangle(.20, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 			AbsoluteLayout.SetLayoutBounds(txtSpaSN, new Rectangle(.50, .06, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 			AbsoluteLayout.SetLayoutFlags(btnScan, AbsoluteLayoutFlags.All);
 			AbsoluteLayout.SetLayoutBounds(btnScan, new Rectangle(.5, 1, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 			AbsoluteLayout.SetLayoutBounds(imgBarCode, new Rectangle(.50, .7, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 			AbsoluteLayout.SetLayoutBounds(btnSearch, new Rectangle(.50, .19, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
                        
-            MainLayout.Children.Add(brandheader);
+            MainLayout.Children.Add(lblHeader);
 			MainLayout.Children.Add(txtSpaSN);
 			MainLayout.Children.Add(btnScan);
 			MainLayout.Children.Add(btnSearch);
@@ -120,7 +120,7 @@ namespace SELTAVO
 			}
 
             var stack = new StackLayout();
-			stack.Children.Add(txtBigHeader);
+			stack.Children.Add(lblTitle);
 			stack.Children.Add(MainLayout);
 			Content = stack;
 
@@ -131,13 +131,13 @@ namespace SELTAVO
             if ((txtSpaSN.Text != null) && (txtSpaSN.Text.Length > 1))
             {
                 IsBusy = true;
-                string GearInfo;
-                GearInfo = await SharedData.AS_GetSpaMenuFromSN(txtSpaSN.Text.ToUpper(), SharedGlobals.Site);
+                string SpaInfo;
+                SpaInfo = await SharedData.AS_GetSpaMenuFromSN(txtSpaSN.Text.ToUpper(), SharedGlobals.Site);
                
-                if(GearInfo.Contains("^"))
+                if(SpaInfo.Contains("^"))
                 {
                     string[] Breakout;
-                    Breakout = GearInfo.Split('^');
+                    Breakout = SpaInfo.Split('^');
                      
                     if ((Breakout.GetLength(0)>0&&Breakout[0].Length>6)||(Breakout[0].ToLower().Contains("sx sx")|| Breakout[0].ToLower().Contains("tx tx") || Breakout[0].ToLower().Contains("sx  sx") || Breakout[0].ToLower().Contains("tx  tx") || Breakout[0].ToLower().Contains("tx t")))
                     {

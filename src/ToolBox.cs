@@ -27,7 +27,7 @@ namespace SELTAVO
 
 			});
 
-			Label brandheader = new Label
+			Label lblHeader = new Label
 			{
 				Text = "My Parts List",
 				FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
@@ -117,7 +117,7 @@ namespace SELTAVO
 			// Build the page.
 			var ToolBoxLayout = new StackLayout { Orientation = StackOrientation.Vertical };
 
-			ToolBoxLayout.Children.Add(brandheader);
+			ToolBoxLayout.Children.Add(lblHeader);
 			ToolBoxLayout.Children.Add(CurrentToolBox);
 			ToolBoxLayout.Children.Add(MainLayout);
 
