@@ -50,9 +50,9 @@ namespace SELTAVO
                         //Display SubMenu
                         Dictionary<string, string> SubMenu = new Dictionary<string, string> { };
                         IsBusy = true;
-						SubMenu = await SharedData.AS_GetNextLevelDetailSelection(Model: Model, Year: Year, ParentNodeID: ItemData[2].ToString());
+						SubMenu = await SharedData.AS_GetNextLevelDetailSelection(Model: Model, Year: Year, ParentNodeID: ItemData[2]);
                         IsBusy = false;
-                        await Navigation.PushAsync(new ComponentMenuListing(Make, Model, Year, ItemData[0], ItemData[2].ToString(), itemKVP.Key, SubMenu));
+                        await Navigation.PushAsync(new ComponentMenuListing(Make, Model, Year, ItemData[0], ItemData[2], itemKVP.Key, SubMenu));
                         break;
 
                     //Item coming with Diagram ItemData[1]

@@ -11,7 +11,6 @@ namespace SELTAVO
 
             BindingContextChanged += (object sender, EventArgs e) =>
             {
-                var x = (System.Collections.Generic.KeyValuePair<string, string>?)BindingContext;
                 lblMenuItem.SetBinding(Label.TextProperty,"Key");
             };
           

@@ -188,7 +188,6 @@ namespace SELTAVO
 		}
 		String CreateEmailMessageToSend()
 		{
-			String Message = string.Empty;
 			StringBuilder sb = new StringBuilder();
 			sb.Append("\n");
 			sb.Append("\n");
@@ -201,7 +200,6 @@ namespace SELTAVO
 		}
 		String CreateSMSMessageToSend()
 		{
-			String Message = string.Empty;
 			StringBuilder sb = new StringBuilder();
 			sb.Append(string.Format("My Parts List from {0} Mobile", SharedGlobals.ProductName));
 			sb.Append("\n");
