@@ -17,7 +17,7 @@ namespace SELTAVO
             byte[] RawImage = null;
             Label lblMenuItem = new Label { Text = "MenuItemName", FontSize = 10, TextColor = SharedGlobals.TheameColor };
             Label lblMenuItemNumber = new Label { Text = "MenuItemNumber", FontSize = 12, TextColor = SharedGlobals.TheameColor };
-            Label lblServiceNote = new Label { Text = string.Empty, FontSize = 10, TextColor = Color.FromRgb(255, 0, 0) };
+            Label lblServiceNote = new Label { Text = string.Empty, FontSize = 10, TextColor = Color.Red };
             //what do we do once a binding occurs
             this.BindingContextChanged += (sender, e) =>
             {

@@ -13,7 +13,7 @@ namespace SELTAVO
 		{
             Label lblMenuItem = new Label { Text = "MenuItemName", FontSize = 10, TextColor = SharedGlobals.TheameColor };
             Label lblMenuItemNumber = new Label { Text = "MenuItemNumber", FontSize = 12, TextColor = SharedGlobals.TheameColor };
-            Label lblServiceNote = new Label { Text = string.Empty, FontSize = 10, TextColor = Color.FromRgb(255, 0, 0) };
+            Label lblServiceNote = new Label { Text = string.Empty, FontSize = 10, TextColor = Color.Red };
 
             StackLayout itemNumLayout = new StackLayout {Orientation = StackOrientation.Vertical, Children = { lblMenuItemNumber, lblServiceNote } };
 

@@ -45,7 +45,7 @@ namespace SELTAVO
 				WidthRequest = 290,
 				HeightRequest = 400,
 				IsEnabled = false,
-				TextColor = Color.FromRgb(255, 0, 0)
+				TextColor = Color.Red
 			};
 			ScrollView lblScrollServiceNotes_Data = new ScrollView
 			{

@@ -186,6 +186,7 @@ namespace Xamarin.Forms
         public Color(double r, double g, double b) { R = r; G = g; B = b; }
         public static Color FromRgb(int r, int g, int b) => new Color(r / 255.0, g / 255.0, b / 255.0);
         public static Color White => new Color(1, 1, 1);
+        public static Color Red => new Color(1, 0, 0);
     }
 
     public struct Thickness
