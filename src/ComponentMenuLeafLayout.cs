@@ -48,14 +48,14 @@ namespace SELTAVO
 
             
 
-            StackLayout tmelbl = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { lblMenuItemNumber, lblServiceNote } };
+            StackLayout itemNumLayout = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { lblMenuItemNumber, lblServiceNote } };
             //This adds the actual numbers to the second line
-            StackLayout lblH = new StackLayout { Orientation = StackOrientation.Vertical, Children = { tmelbl, lblMenuItem } };
+            StackLayout cellWrapper = new StackLayout { Orientation = StackOrientation.Vertical, Children = { itemNumLayout, lblMenuItem } };
 
             // This right or hold pop up menu allows you to "Add To My Parts List" (or a Shopping Cart within the commerce mobile app)
-            MenuItem Note = new MenuItem { Text = "Add To My Parts List", IsDestructive = false, };
-            Note.SetBinding(MenuItem.CommandParameterProperty, new Binding(".")); // bind the Context toget the Note ID.
-            Note.Clicked += (sender, e) => // code that is to be run after the eventd of clicking add to toolbox occurs
+            MenuItem addToPartList = new MenuItem { Text = "Add To My Parts List", IsDestructive = false, };
+            addToPartList.SetBinding(MenuItem.CommandParameterProperty, new Binding(".")); // bind the Context toget the Note ID.
+            addToPartList.Clicked += (sender, e) => // code that is to be run after the eventd of clicking add to toolbox occurs
             {
                 if (!SharedGlobals.MyToolBox.ContainsKey(lblMenuItemNumber.Text))
                 {
@@ -75,7 +75,7 @@ namespace SELTAVO
                     MessagingCenter.Send<ComponentMenuLeafLayout>(this, "Boom");
                 }
             };
-            this.ContextActions.Add(Note); //context Action Item.
+            this.ContextActions.Add(addToPartList); //context Action Item.
 
             //This is the final layout of the page... and creating the units for it
             var layout = new StackLayout
@@ -83,7 +83,7 @@ namespace SELTAVO
                 Padding = new Thickness(12, 8),
                 VerticalOptions = LayoutOptions.StartAndExpand,
                 Orientation = StackOrientation.Horizontal,
-                Children = { ItemImage, lblH },
+                Children = { ItemImage, cellWrapper },
             };
             //returns a view that contains a object, which has many things.
             View = layout;

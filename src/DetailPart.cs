@@ -39,7 +39,7 @@ namespace SELTAVO
 				Text = DR["NAVDescription"] + "",
 				HorizontalOptions = LayoutOptions.CenterAndExpand
 			};
-			Editor lblServiceNotes_Data = new Editor
+			Editor entServiceNotes = new Editor
 			{
 				Text = DR["ServiceNote"] + "",
 				WidthRequest = 290,
@@ -47,9 +47,9 @@ namespace SELTAVO
 				IsEnabled = false,
 				TextColor = Color.Red
 			};
-			ScrollView lblScrollServiceNotes_Data = new ScrollView
+			ScrollView scrollServiceNotes = new ScrollView
 			{
-				Content = lblServiceNotes_Data,
+				Content = entServiceNotes,
 				WidthRequest = 290,
 				HeightRequest = 200
 			};
@@ -135,7 +135,7 @@ namespace SELTAVO
 			}
 
 			AbsoluteLayout.SetLayoutFlags(lblDesriptionData, AbsoluteLayoutFlags.PositionProportional);
-			AbsoluteLayout.SetLayoutFlags(lblScrollServiceNotes_Data, AbsoluteLayoutFlags.PositionProportional);
+			AbsoluteLayout.SetLayoutFlags(scrollServiceNotes, AbsoluteLayoutFlags.PositionProportional);
 			AbsoluteLayout.SetLayoutFlags(lblServiceNotes, AbsoluteLayoutFlags.PositionProportional);
 			AbsoluteLayout.SetLayoutFlags(btnAddToMyPartList, AbsoluteLayoutFlags.PositionProportional);
 			AbsoluteLayout.SetLayoutFlags(imgPartSkeleton, AbsoluteLayoutFlags.PositionProportional);
@@ -144,14 +144,14 @@ namespace SELTAVO
 			AbsoluteLayout.SetLayoutBounds(imgPartSkeleton, new Rectangle(0.5, 0.80f, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 			AbsoluteLayout.SetLayoutBounds(lblDesriptionData, new Rectangle(0.5, 0.00, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 			AbsoluteLayout.SetLayoutBounds(lblServiceNotes, new Rectangle(0, 0.08f, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
-			AbsoluteLayout.SetLayoutBounds(lblScrollServiceNotes_Data, new Rectangle(0.5, 0.2f, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
+			AbsoluteLayout.SetLayoutBounds(scrollServiceNotes, new Rectangle(0.5, 0.2f, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 			AbsoluteLayout.SetLayoutBounds(btnAddToMyPartList, new Rectangle(0.5, 1, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 			AbsoluteLayout.SetLayoutBounds(activityIndicator, new Rectangle(0.5, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
 			absouteLayOut.Children.Add(imgPartSkeleton);
 			absouteLayOut.Children.Add(lblDesriptionData);
 			absouteLayOut.Children.Add(lblServiceNotes);
-			absouteLayOut.Children.Add(lblScrollServiceNotes_Data);
+			absouteLayOut.Children.Add(scrollServiceNotes);
 			absouteLayOut.Children.Add(activityIndicator);
 			absouteLayOut.Children.Add(btnAddToMyPartList);
 
