@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -1219,21 +1220,24 @@ namespace SELTAVO
     // only lets the service's answers be read back as the tables, dictionaries, strings and booleans that SharedData asks for
     internal sealed class ServiceAnswerBinder : SerializationBinder
     {
-        private static readonly Type[] AnswerTypes = { typeof(DataTable), typeof(Version), typeof(bool), typeof(Dictionary<string, string>), typeof(Dictionary<string, int>),
-            typeof(KeyValuePair<string, string>), typeof(KeyValuePair<string, int>), Type.GetType("System.Collections.Generic.GenericEqualityComparer`1[[System.String]]") };
+        // the allowed types by their names without assemblies, worked out once
+        private static readonly Dictionary<string, Type> AnswerTypes = new[] { typeof(DataTable), typeof(Version), typeof(bool), typeof(Dictionary<string, string>), typeof(Dictionary<string, int>),
+            typeof(KeyValuePair<string, string>), typeof(KeyValuePair<string, int>), Type.GetType("System.Collections.Generic.GenericEqualityComparer`1[[System.String]]") }
+            .ToDictionary(AnswerType => WithoutAssemblies(AnswerType.FullName));
 
         public override Type BindToType(string assemblyName, string typeName)
         {
-            // the names of the type arguments are compared without their assemblies
-            string AnswerName = Regex.Replace(typeName, ", [^\\[\\]]*", "");
-            foreach (Type AnswerType in AnswerTypes)
+            if (AnswerTypes.TryGetValue(WithoutAssemblies(typeName), out Type AnswerType))
             {
-                if (Regex.Replace(AnswerType.FullName, ", [^\\[\\]]*", "") == AnswerName)
-                {
-                    return AnswerType;
-                }
+                return AnswerType;
             }
             throw new SerializationException("Unexpected type in service response.");
+        }
+
+        // the names of the type arguments are compared without their assemblies
+        private static string WithoutAssemblies(string TypeName)
+        {
+            return Regex.Replace(TypeName, ", [^\\[\\]]*", "");
         }
     }
 
