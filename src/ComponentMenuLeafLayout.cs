@@ -43,6 +43,8 @@ namespace SELTAVO
                 catch (Exception)
                 {
                     // no image no biggie...
+                    RawImage = null;
+                    ItemImage.Source = null;
                 }
             };
 

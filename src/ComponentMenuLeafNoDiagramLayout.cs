@@ -40,6 +40,8 @@ namespace SELTAVO
 				}
 				catch (Exception)
 				{
+					RawImage = null;
+					ItemImage.Source = null;
 					Console.WriteLine();
 				}
             };

@@ -148,6 +148,7 @@ namespace SELTAVO
                 Children =
                 {
                     model,
+                    getDataIndic,
                     lstView
                 }
             };

@@ -88,7 +88,7 @@ namespace SELTAVO
 				{
 					ToolBoxItem Item = new ToolBoxItem(lblItemNumber.Text,
 						lblDesriptionData.Text,
-						(byte[])DR["ImageData"], 1);
+						DR["ImageData"] as byte[], 1);
 					SharedGlobals.MyToolBox.Add(lblItemNumber.Text, Item);
 					SharedGlobals.ActualItemCount++;
 				}
@@ -97,8 +97,9 @@ namespace SELTAVO
 			ImageSource imageSource = null;
 			try
 			{
+				byte[] imageData = (byte[])DR["ImageData"];
 				imageSource = ImageSource.FromStream(
-					() => new System.IO.MemoryStream((byte[])DR["ImageData"])
+					() => new System.IO.MemoryStream(imageData)
 				);
 			}
 			catch

@@ -159,7 +159,7 @@ namespace SELTAVO
                     img.HeightRequest = SharedGlobals.sW / 3.5;
                     img.WidthRequest = SharedGlobals.sH / 3.5;
                 }
-                else if (SharedGlobals.sW > 1281 && SharedGlobals.sW <= 2000)
+                else if (SharedGlobals.sW > 1280 && SharedGlobals.sW <= 2000)
                 {
                     img.HeightRequest = SharedGlobals.sW / 4.5;
                     img.WidthRequest = SharedGlobals.sH / 4.5;
@@ -170,7 +170,7 @@ namespace SELTAVO
                     img.WidthRequest = SharedGlobals.sH / 5.5;
                 }
 
-                if (dtSpaDetails.Rows[0]["ImageData"].ToString().Length > 10)
+                if ((dtSpaDetails.Rows[0]["ImageData"] as byte[] ?? new byte[0]).Length > 10)
                 {
                     img.Source = ImageSource.FromStream(() => new MemoryStream((byte[])dtSpaDetails.Rows[0]["ImageData"]));
 

@@ -192,9 +192,9 @@ namespace SELTAVO{
 		async void ActionSearchByEntry (object sender, EventArgs e)
 		{
 
-			DataTable dtLines = await SharedData.AS_GetLines ();
-
 			IsBusy = true;
+
+			DataTable dtLines = await SharedData.AS_GetLines ();
 
 			// push the search graphical screen
 			await Navigation.PushAsync (new SearchSpaEntry (dtLines));

@@ -322,7 +322,7 @@ public class Logon : ContentPage
                 imgNoConnection.HeightRequest = SharedGlobals.sW / 1.5;
                 imgNoConnection.WidthRequest = SharedGlobals.sH / 1.5;
             }
-            else if (SharedGlobals.sW > 1281 && SharedGlobals.sW <= 2000)
+            else if (SharedGlobals.sW > 1280 && SharedGlobals.sW <= 2000)
             {
                 imgNoConnection.HeightRequest = SharedGlobals.sW / 2.5;
                 imgNoConnection.WidthRequest = SharedGlobals.sH / 2.5;

@@ -67,7 +67,7 @@ namespace SELTAVO
 				imgBarCode.WidthRequest = SharedGlobals.sH / 2.5;
 
 			}
-			else if ((SharedGlobals.sW > 1281) && (SharedGlobals.sW <= 2000))
+			else if ((SharedGlobals.sW > 1280) && (SharedGlobals.sW <= 2000))
 			{
 				imgBarCode.HeightRequest = (SharedGlobals.sW) / 3.5;
 				imgBarCode.WidthRequest = SharedGlobals.sH / 3.5;
@@ -162,6 +162,11 @@ namespace SELTAVO
                             IsBusy = false;
                             await DisplayAlert("Search Serial Number", "The Serial Number Entered was not Found \n Please Check your entry.", "OK");
                         }
+                    }
+                    else
+                    {
+                        IsBusy = false;
+                        await DisplayAlert("Search Serial Number", "The Serial Number Entered was not Found \n Please Check your entry.", "OK");
                     }
                 }
                 else

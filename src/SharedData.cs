@@ -294,7 +294,7 @@ namespace SELTAVO
 
         public static DataTable GetHomeMessage(int Site)
         {
-            string WebPath = string.Format("http://mobi.example:7077/mobi/HomeScreen/{0}/{1}/{2}", SharedGlobals.Site.ToString(), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
+            string WebPath = string.Format("http://mobi.example:7077/mobi/HomeScreen/{0}/{1}/{2}", Site.ToString(), SharedGlobals.ProductName, SharedGlobals.MakeSIG());
 
             var JsonRequest = WebRequest.Create(WebPath);
             JsonRequest.ContentType = "application/json";
@@ -1059,7 +1059,7 @@ namespace SELTAVO
             {
                 if (Records.GetLength(0) > 1)
                 {
-                    string[] RowData = Record.Split(':');
+                    string[] RowData = Record.Split(new[] { ':' }, 2);
                     Int16 Counter = 1;
                     string ColumnName = string.Empty;
 
@@ -1103,7 +1103,7 @@ namespace SELTAVO
 
                     foreach (string Field in Fields)
                     {
-                        string[] pairs = Field.Split(':');
+                        string[] pairs = Field.Split(new[] { ':' }, 2);
                         Data.Add(pairs[0], pairs[1]);
                     }
 

@@ -59,7 +59,7 @@ namespace SELTAVO
 						lblQTY.Text = ThisDICItem.Value.Count.ToString();
 						lblItemNum.Text = ThisDICItem.Key;
 						var ImageSourceStream = ImageSource.FromStream(() => new MemoryStream(ThisDICItem.Value.ImageData));
-						ItemImage.Source = ImageSourceStream;
+						ItemImage.Source = ThisDICItem.Value.ImageData == null ? null : ImageSourceStream;
                         
                }
 				catch

@@ -10,9 +10,9 @@ namespace SELTAVO.Tests
 {
     public class CatalogueTests
     {
-        static DetailSpa OpenSpa(string serial)
+        static DetailSpa OpenSpa(string serial, int screenWidth = 0)
         {
-            LoginAs("dealer", "Spa-2026");
+            LoginAs("dealer", "Spa-2026", screenWidth);
             Tap(Tab("SPA"), "Search By Serial");
             Page search = Until<SearchSpaSN>();
             Find<Entry>(search).Text = serial;
@@ -30,7 +30,12 @@ namespace SELTAVO.Tests
         public void SearchByEntryPicksBrandModelYearAndOpensTheSpa()
         {
             LoginAs("dealer", "Spa-2026");
-            Tap(Tab("SPA"), "Search By Entry");
+            Page spaTab = Tab("SPA");
+            Action letThrough = HoldService();
+            Tap(spaTab, "Search By Entry");
+            // while the lines are on their way the page shows it is busy
+            Assert.True(Find<ActivityIndicator>(spaTab).IsVisible);
+            letThrough();
             Page search = Until<SearchSpaEntry>();
             Picker[] pickers = search.Descendants().OfType<Picker>().ToArray();
             Assert.Equal(new[] { "Soldelin", "Norrirel" }, pickers[0].Items);
@@ -55,13 +60,14 @@ namespace SELTAVO.Tests
         [Fact]
         public void SearchBySerialFindsTheSpaOrSaysWhy()
         {
-            DetailSpa spa = OpenSpa("sa19000123");
+            DetailSpa spa = OpenSpa("sa19000123", screenWidth: 1281);
             Assert.Contains("SA19000123 Soldelin Aurora 2019", Texts(spa));
             Assert.Contains("408 kg", Texts(spa));
 
             Back();
             Page search = Until<SearchSpaSN>();
-            foreach (var (serial, message) in new[] { ("ZZ99999999", "was not Found"), ("SX00000000", "is not Valid"), ("", "Please Enter A Valid Serial Number") })
+            Assert.Equal(1281 / 3.5, Find<Image>(search).HeightRequest);
+            foreach (var (serial, message) in new[] { ("ZZ99999999", "was not Found"), ("TX20000654", "was not Found"), ("SX00000000", "is not Valid"), ("", "Please Enter A Valid Serial Number") })
             {
                 Find<Entry>(search).Text = serial;
                 Tap(search, "Search");
@@ -103,10 +109,14 @@ namespace SELTAVO.Tests
         [Fact]
         public void OverheadOfASpaWithoutImageSaysSo()
         {
-            Tap(OpenSpa("SV20000456"), "Overhead");
+            // no image, then an empty one
+            foreach (string serial in new[] { "SV20000456", "AT21000321" })
+            {
+                Tap(OpenSpa(serial), "Overhead");
 
-            Assert.Equal("There sems to be an issue with this Image", NextAlert().Message);
-            Assert.IsType<DetailSpa>(Front);
+                Assert.Equal("There sems to be an issue with this Image", NextAlert().Message);
+                Assert.IsType<DetailSpa>(Front);
+            }
         }
 
         [Fact]
@@ -116,7 +126,11 @@ namespace SELTAVO.Tests
             Assert.Equal("Components", Until<ComponentMenuListing>().Title);
             Assert.Equal(new[] { "Pumps", "Jets", "Plumbing", "Filters", "Covers" }, List.Cells.Select(cell => Texts(cell).Single()));
 
+            Action letThrough = HoldService();
             Select(List, "Pumps");
+            // while the submenu is on its way the list shows it is busy
+            Assert.True(Find<ActivityIndicator>(Front).IsVisible);
+            letThrough();
             Assert.Equal(new[] { "Jet Pump", "Pump Fittings" }, Until(() => Front.Title == "Pumps" ? List : null).Cells.Select(cell => Texts(cell).Single()));
             Back();
             // back on the list, the same entry opens again
@@ -186,11 +200,27 @@ namespace SELTAVO.Tests
         {
             Tap(OpenSpa("SA19000123"), "Components");
             Until<ComponentMenuListing>();
+            Select(List, "Pumps");
+            Until(() => Front.Title == "Pumps" ? List : null);
+            Select(List, "Pump Fittings");
+            Until<ComponentMenuLeafNoDiagram>();
+            Assert.Null(Find<Image>(Row(List, "1005")).Source);
+            // a cell that showed a part is bound to a part without a picture
+            List.Cells[0].BindingContext = Row(List, "1005").BindingContext;
+            Assert.Null(Find<Image>(List.Cells[0]).Source);
+            List.Cells[0].ContextActions.Single().Activate();
+            Assert.True(SharedGlobals.MyToolBox.TryGetValue("1005", out ToolBoxItem ring) && ring.ImageData == null);
+            Back();
+            Back();
             List.Cells[0].BindingContext = null;
 
             Select(List, "Jets");
             Until<ComponentMenuLeaf>();
             List.Cells[0].BindingContext = null;
+            List.Cells[1].BindingContext = Row(List, "2003").BindingContext;
+            Assert.Null(Find<Image>(List.Cells[1]).Source);
+            List.Cells[1].ContextActions.Single().Activate();
+            Assert.True(SharedGlobals.MyToolBox.TryGetValue("2003", out ToolBoxItem escutcheon) && escutcheon.ImageData == null);
             Back();
 
             Select(List, "Filters");
@@ -216,6 +246,16 @@ namespace SELTAVO.Tests
             Tap(search, "Search");
             Assert.Equal("Pump Gasket", Texts(Until<DetailPart>())[1]);
             Assert.Equal("", Find<Entry>(search).Text);
+
+            // a part without a picture shows none and goes on the list
+            Back();
+            Find<Entry>(search).Text = "1005";
+            Tap(search, "Search");
+            DetailPart part = Until<DetailPart>();
+            Assert.Null(Find<Image>(part).Source);
+            Tap(part, "Add To My Parts List");
+            Assert.True(SharedGlobals.MyToolBox.TryGetValue("1005", out ToolBoxItem ring) && ring.ImageData == null);
+            Assert.Null(Find<Image>(Row(Find<ListView>(Tab("MyList")), "1005")).Source);
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
+using System.Threading.Tasks;
 using Plugin.Messaging;
 using SELTAVO;
 using Xamarin.Forms;
@@ -35,12 +36,37 @@ namespace SELTAVO.Tests
         // Points the app at the service stand-in, or at a port where nothing listens.
         public static void Service(bool up) => WebRequest.DefaultWebProxy = up ? Running.Value : Down();
 
+        // Points the app at a proxy that lets its connections through to the service only once the returned action is called.
+        public static Action HoldService()
+        {
+            Uri service = ((WebProxy)Running.Value).Address;
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            TaskCompletionSource held = new TaskCompletionSource();
+            Task.Run(async () =>
+            {
+                while (true)
+                {
+                    TcpClient client = await listener.AcceptTcpClientAsync();
+                    _ = held.Task.ContinueWith(_ =>
+                    {
+                        TcpClient server = new TcpClient(service.Host, service.Port);
+                        client.GetStream().CopyToAsync(server.GetStream());
+                        server.GetStream().CopyToAsync(client.GetStream());
+                    });
+                }
+            });
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            return () => held.SetResult();
+        }
+
         public static string KeptLog => File.ReadAllText(Path.Combine(DataFolder, "MobiService.log"));
 
-        // A new start of the app, as a new process would begin it; the saved properties stay only when asked.
-        public static App Start(bool serviceUp = true, bool keepProperties = false)
+        // A new start of the app, as a new process would begin it on a screen this wide; the saved properties stay only when asked.
+        public static App Start(bool serviceUp = true, bool keepProperties = false, int screenWidth = 0)
         {
             Service(serviceUp);
+            SharedGlobals.sW = screenWidth;
             Application.PropertiesFile = Path.Combine(DataFolder, "Properties.json");
             if (!keepProperties) File.Delete(Application.PropertiesFile);
             SharedGlobals.IsLoggedIn = false;
@@ -60,9 +86,9 @@ namespace SELTAVO.Tests
         }
 
         // Starts the app and logs in; the Home tab is then in front.
-        public static App LoginAs(string user, string password)
+        public static App LoginAs(string user, string password, int screenWidth = 0)
         {
-            App app = Start();
+            App app = Start(screenWidth: screenWidth);
             Page logon = Until(() => Front as Logon);
             Type(logon, false, user);
             Type(logon, true, password);

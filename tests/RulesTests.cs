@@ -9,20 +9,21 @@ namespace SELTAVO.Tests
         [Fact]
         public void AnswerOfSeveralRowsBecomesOneColumnTable()
         {
-            DataTable table = SharedData.MakeDTfromResponse(SharedData.CleanJsonString("\"[{\\\"Line\\\":\\\"Soldelin\\\"},{\\\"Line\\\":\\\"Dealer\\\\u0027s Own\\\"}]\""));
+            DataTable table = SharedData.MakeDTfromResponse(SharedData.CleanJsonString("\"[{\\\"Line\\\":\\\"Soldelin\\\"},{\\\"Line\\\":\\\"Dealer\\\\u0027s Own\\\"},{\\\"Line\\\":\\\"Spa: East\\\"}]\""));
 
             Assert.Equal("Line", Assert.Single(table.Columns.Cast<DataColumn>()).ColumnName);
-            Assert.Equal(new[] { "Soldelin", "Dealer's Own" }, table.Rows.Cast<DataRow>().Select(row => row[0]));
+            Assert.Equal(new[] { "Soldelin", "Dealer's Own", "Spa: East" }, table.Rows.Cast<DataRow>().Select(row => row[0]));
         }
 
         [Fact]
         public void AnswerOfOneRowKeepsItsColumns()
         {
-            DataTable table = SharedData.MakeDTfromResponse(SharedData.CleanJsonString("\"[{\\\"Model\\\":\\\"Soldelin Aurora\\\",\\\"Year\\\":\\\"2019\\\"}]\""));
+            DataTable table = SharedData.MakeDTfromResponse(SharedData.CleanJsonString("\"[{\\\"Model\\\":\\\"Soldelin Aurora\\\",\\\"Year\\\":\\\"2019\\\",\\\"Note\\\":\\\"Cover: grey\\\"}]\""));
 
             DataRow row = Assert.Single(table.Rows.Cast<DataRow>());
             Assert.Equal("Soldelin Aurora", row["Model"]);
             Assert.Equal("2019", row["Year"]);
+            Assert.Equal("Cover: grey", row["Note"]);
         }
 
         [Fact]

@@ -22,9 +22,10 @@ namespace SELTAVO.Tests
         [Fact]
         public void ServiceDownShowsNoNetworkWithItsHelp()
         {
-            App app = Start(serviceUp: false);
+            App app = Start(serviceUp: false, screenWidth: 1281);
 
             Assert.IsType<NoNetwork>(app.MainPage);
+            Assert.Equal(1281 / 2.5, Find<Image>(Front).HeightRequest);
             Tap(Front, "Help");
             Assert.Equal("Connection Help", NextAlert().Title);
         }
